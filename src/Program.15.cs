@@ -1,5 +1,4 @@
 using System;
-using Sogei.Sws.WsLibrary;
 
 
 namespace ConsoleApplication1

@@ -1,0 +1,87 @@
+using System;
+using System.Configuration;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
+
+namespace WsLib
+{
+    /// <summary>
+    /// Crea i client dei servizi con indirizzo, credenziali e intestazione di sessione.
+    /// L'impostazione IndirizzoBaseServizi del file .config, se valorizzata, sostituisce l'indirizzo base reale.
+    /// </summary>
+    public class WsClientFactory : IDisposable
+    {
+        public const string IndirizzoTest = "https://demservicetest.sanita.finanze.it/";
+        public const string IndirizzoProduzione = "https://demservice.sanita.finanze.it/";
+
+        private readonly string indirizzoBase;
+        private ICommunicationObject client;
+
+        public WsClientFactory(bool produzione)
+        {
+            string impostato = ConfigurationManager.AppSettings["IndirizzoBaseServizi"];
+            indirizzoBase = !string.IsNullOrEmpty(impostato) ? impostato : (produzione ? IndirizzoProduzione : IndirizzoTest);
+            if (!indirizzoBase.EndsWith("/")) indirizzoBase += "/";
+        }
+
+        private T Crea<T, TCanale>(string percorso, string user, string password, string sessionId)
+            where T : ClientBase<TCanale> where TCanale : class
+        {
+            Uri indirizzo = new Uri(new Uri(indirizzoBase), percorso);
+            BasicHttpBinding binding = new BasicHttpBinding(indirizzo.Scheme == "https" ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.TransportCredentialOnly);
+            binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
+            binding.MaxReceivedMessageSize = int.MaxValue;
+            binding.SendTimeout = binding.ReceiveTimeout = TimeSpan.FromMinutes(2);
+            T nuovo = (T)Activator.CreateInstance(typeof(T), binding, new EndpointAddress(indirizzo));
+            nuovo.ClientCredentials.UserName.UserName = user;
+            nuovo.ClientCredentials.UserName.Password = password;
+            nuovo.Endpoint.Behaviors.Add(new IntestazioneSessione(user, password, sessionId));
+            client = nuovo;
+            return nuovo;
+        }
+
+        public wsRicettaRicercaErogatore.ricercaErogatorePTClient wsRicettaRicercaErogatoreClient(string user, string password, string sessionId)
+        {
+            return Crea<wsRicettaRicercaErogatore.ricercaErogatorePTClient, wsRicettaRicercaErogatore.ricercaErogatorePT>(wsRicettaRicercaErogatore.ricercaErogatorePTClient.Percorso, user, password, sessionId);
+        }
+
+        public void Dispose()
+        {
+            if (client == null) return;
+            if (client.State == CommunicationState.Faulted) client.Abort(); else client.Close();
+            client = null;
+        }
+
+        /// <summary>Mette su ogni richiesta l'autenticazione Basic e, se presente, l'identificativo di sessione.</summary>
+        private class IntestazioneSessione : IEndpointBehavior, IClientMessageInspector
+        {
+            private readonly string autorizzazione;
+            private readonly string sessionId;
+
+            public IntestazioneSessione(string user, string password, string sessionId)
+            {
+                autorizzazione = "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(user + ":" + password));
+                this.sessionId = sessionId;
+            }
+
+            public object BeforeSendRequest(ref Message request, IClientChannel channel)
+            {
+                HttpRequestMessageProperty http;
+                object esistente;
+                if (request.Properties.TryGetValue(HttpRequestMessageProperty.Name, out esistente)) http = (HttpRequestMessageProperty)esistente;
+                else { http = new HttpRequestMessageProperty(); request.Properties.Add(HttpRequestMessageProperty.Name, http); }
+                http.Headers["Authorization"] = autorizzazione;
+                if (!string.IsNullOrEmpty(sessionId)) http.Headers["SessionId"] = sessionId;
+                return null;
+            }
+
+            public void AfterReceiveReply(ref Message reply, object correlationState) { }
+            public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime) { clientRuntime.MessageInspectors.Add(this); }
+            public void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection bindingParameters) { }
+            public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher) { }
+            public void Validate(ServiceEndpoint endpoint) { }
+        }
+    }
+}

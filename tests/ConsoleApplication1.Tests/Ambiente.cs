@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace ConsoleApplication1.Tests
+{
+    /// <summary>Ospita il server sostitutivo sulla porta di App.config per tutti i test.</summary>
+    public class ServerOspitato : IDisposable
+    {
+        public ServerOspitato() { WsStub.ServerSostitutivo.Avvia(8732); }
+        public void Dispose() { WsStub.ServerSostitutivo.Ferma(); }
+    }
+
+    [CollectionDefinition("Servizi")]
+    public class Servizi : ICollectionFixture<ServerOspitato> { }
+
+    /// <summary>Scrive WsLibInput.ini in una cartella nuova, esegue il servizio dietro il controllo della licenza e legge WsLibOutput.ini.</summary>
+    public static class Esecuzione
+    {
+        public static string Cartella()
+        {
+            string cartella = Path.Combine(Path.GetTempPath(), "wslib-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(cartella);
+            return cartella;
+        }
+
+        public static string Esegui(int codice, params string[] righe)
+        {
+            return EseguiIn(Cartella(), codice, righe);
+        }
+
+        public static string EseguiIn(string cartella, int codice, params string[] righe)
+        {
+            File.WriteAllLines(Path.Combine(cartella, "WsLibInput.ini"), righe);
+            Program.LeggiArgomenti(new[] { codice.ToString(), cartella, "utente", "password" });
+            Program.Smista();
+            string uscita = Path.Combine(cartella, "WsLibOutput.ini");
+            return File.Exists(uscita) ? File.ReadAllText(uscita) : null;
+        }
+    }
+}
