@@ -47,6 +47,21 @@ namespace WsLib
             return Crea<wsRicettaRicercaErogatore.ricercaErogatorePTClient, wsRicettaRicercaErogatore.ricercaErogatorePT>(wsRicettaRicercaErogatore.ricercaErogatorePTClient.Percorso, user, password, sessionId);
         }
 
+        public wsVisualizzaErogato.visualizzaErogatoPTClient wsVisualizzaErogatoClient(string user, string password, string sessionId)
+        {
+            return Crea<wsVisualizzaErogato.visualizzaErogatoPTClient, wsVisualizzaErogato.visualizzaErogatoPT>(wsVisualizzaErogato.visualizzaErogatoPTClient.Percorso, user, password, sessionId);
+        }
+
+        public wsInvioErogato.invioErogatoPTClient wsInvioErogatoClient(string user, string password, string sessionId)
+        {
+            return Crea<wsInvioErogato.invioErogatoPTClient, wsInvioErogato.invioErogatoPT>(wsInvioErogato.invioErogatoPTClient.Percorso, user, password, sessionId);
+        }
+
+        public wsAnnullaErogato.annullaErogatoPTClient wsAnnullaErogatoClient(string user, string password, string sessionId)
+        {
+            return Crea<wsAnnullaErogato.annullaErogatoPTClient, wsAnnullaErogato.annullaErogatoPT>(wsAnnullaErogato.annullaErogatoPTClient.Percorso, user, password, sessionId);
+        }
+
         public void Dispose()
         {
             if (client == null) return;

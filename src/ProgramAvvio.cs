@@ -115,6 +115,10 @@ namespace ConsoleApplication1
         {
             switch (GTipoWS)
             {
+                case WSVisualizzaErogato: VisualizzaErogatoRichiesta(); break;
+                case WSRilascioErogato: RilascioErogatoRichiesta(); break;
+                case WSInvioErogato: InviaErogato(); break;
+                case WSAnnullaErogato: AnnullaErogatoRichiesta(); break;
                 case WSRicettaRicercaErogatore: RicettaRicercaErogatore(); break;
                 default:
                     ScriviUscita("[BLOCCO]\r\nMessaggio=Servizio " + GTipoWS.ToString() + " sconosciuto\r\n");

@@ -27,6 +27,9 @@ namespace WsStub
         {
             Uri indirizzoBase = new Uri("http://127.0.0.1:" + porta + "/");
             Ospita(typeof(RicercaErogatore), typeof(WsLib.wsRicettaRicercaErogatore.ricercaErogatorePT), indirizzoBase, WsLib.wsRicettaRicercaErogatore.ricercaErogatorePTClient.Percorso);
+            Ospita(typeof(VisualizzaErogato), typeof(WsLib.wsVisualizzaErogato.visualizzaErogatoPT), indirizzoBase, WsLib.wsVisualizzaErogato.visualizzaErogatoPTClient.Percorso);
+            Ospita(typeof(InvioErogato), typeof(WsLib.wsInvioErogato.invioErogatoPT), indirizzoBase, WsLib.wsInvioErogato.invioErogatoPTClient.Percorso);
+            Ospita(typeof(AnnullaErogato), typeof(WsLib.wsAnnullaErogato.annullaErogatoPT), indirizzoBase, WsLib.wsAnnullaErogato.annullaErogatoPTClient.Percorso);
         }
 
         private static void Ospita(Type servizio, Type contratto, Uri indirizzoBase, string percorso)
@@ -52,6 +55,30 @@ namespace WsStub
             X509Certificate2 certificato = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SanitelCF.pfx"), "wsstub");
             RSACryptoServiceProvider rsa = (RSACryptoServiceProvider)certificato.PrivateKey;
             return Encoding.UTF8.GetString(rsa.Decrypt(Convert.FromBase64String(valore), false));
+        }
+
+        /// <summary>Un PDF di una pagina con il testo dato.</summary>
+        public static byte[] Pdf(string testo)
+        {
+            string flusso = "BT /F1 10 Tf 40 800 Td (" + testo.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)") + ") Tj ET";
+            string[] oggetti = {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 5 0 R >> >> /Contents 4 0 R >>",
+                "<< /Length " + Encoding.ASCII.GetByteCount(flusso) + " >>\nstream\n" + flusso + "\nendstream",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>" };
+            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
+            List<int> posizioni = new List<int>();
+            for (int i = 0; i < oggetti.Length; i++)
+            {
+                posizioni.Add(Encoding.ASCII.GetByteCount(pdf.ToString()));
+                pdf.Append((i + 1) + " 0 obj\n" + oggetti[i] + "\nendobj\n");
+            }
+            int xref = Encoding.ASCII.GetByteCount(pdf.ToString());
+            pdf.Append("xref\n0 " + (oggetti.Length + 1) + "\n0000000000 65535 f \n");
+            foreach (int posizione in posizioni) pdf.Append(posizione.ToString("D10") + " 00000 n \n");
+            pdf.Append("trailer\n<< /Size " + (oggetti.Length + 1) + " /Root 1 0 R >>\nstartxref\n" + xref + "\n%%EOF\n");
+            return Encoding.ASCII.GetBytes(pdf.ToString());
         }
 
         /// <summary>Un NRE è noto quando ha 15 caratteri alfanumerici.</summary>
