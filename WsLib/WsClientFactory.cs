@@ -62,6 +62,26 @@ namespace WsLib
             return Crea<wsAnnullaErogato.annullaErogatoPTClient, wsAnnullaErogato.annullaErogatoPT>(wsAnnullaErogato.annullaErogatoPTClient.Percorso, user, password, sessionId);
         }
 
+        public wsRicettaDifferita.ricettaDifferitaPTClient wsRicettaDifferitaClient(string user, string password, string sessionId)
+        {
+            return Crea<wsRicettaDifferita.ricettaDifferitaPTClient, wsRicettaDifferita.ricettaDifferitaPT>(wsRicettaDifferita.ricettaDifferitaPTClient.Percorso, user, password, sessionId);
+        }
+
+        public wsAnnullaErogatoDiff.annullaErogatoDiffPTClient wsAnnullaErogatoDiffClient(string user, string password, string sessionId)
+        {
+            return Crea<wsAnnullaErogatoDiff.annullaErogatoDiffPTClient, wsAnnullaErogatoDiff.annullaErogatoDiffPT>(wsAnnullaErogatoDiff.annullaErogatoDiffPTClient.Percorso, user, password, sessionId);
+        }
+
+        public wsSospendiErogato.sospendiErogatoPTClient wsSospendiErogatoClient(string user, string password, string sessionId)
+        {
+            return Crea<wsSospendiErogato.sospendiErogatoPTClient, wsSospendiErogato.sospendiErogatoPT>(wsSospendiErogato.sospendiErogatoPTClient.Percorso, user, password, sessionId);
+        }
+
+        public wsReportErogatoMensile.reportErogatoMensilePTClient wsReportErogatoMensileClient(string user, string password, string sessionId)
+        {
+            return Crea<wsReportErogatoMensile.reportErogatoMensilePTClient, wsReportErogatoMensile.reportErogatoMensilePT>(wsReportErogatoMensile.reportErogatoMensilePTClient.Percorso, user, password, sessionId);
+        }
+
         public void Dispose()
         {
             if (client == null) return;

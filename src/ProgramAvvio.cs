@@ -119,6 +119,10 @@ namespace ConsoleApplication1
                 case WSRilascioErogato: RilascioErogatoRichiesta(); break;
                 case WSInvioErogato: InviaErogato(); break;
                 case WSAnnullaErogato: AnnullaErogatoRichiesta(); break;
+                case WSInvioErogatoDiff: InviaErogatoDiff(); break;
+                case WSAnnullaErogatoDiff: AnnullaErogatoDiffRichiesta(); break;
+                case WSSospendiErogato: SospendiErogatoRichiesta(); break;
+                case WSReportErogatoMensile: ReportErogatoMensile(); break;
                 case WSRicettaRicercaErogatore: RicettaRicercaErogatore(); break;
                 default:
                     ScriviUscita("[BLOCCO]\r\nMessaggio=Servizio " + GTipoWS.ToString() + " sconosciuto\r\n");

@@ -29,6 +29,10 @@ namespace WsStub
             Ospita(typeof(RicercaErogatore), typeof(WsLib.wsRicettaRicercaErogatore.ricercaErogatorePT), indirizzoBase, WsLib.wsRicettaRicercaErogatore.ricercaErogatorePTClient.Percorso);
             Ospita(typeof(VisualizzaErogato), typeof(WsLib.wsVisualizzaErogato.visualizzaErogatoPT), indirizzoBase, WsLib.wsVisualizzaErogato.visualizzaErogatoPTClient.Percorso);
             Ospita(typeof(InvioErogato), typeof(WsLib.wsInvioErogato.invioErogatoPT), indirizzoBase, WsLib.wsInvioErogato.invioErogatoPTClient.Percorso);
+            Ospita(typeof(RicettaDifferita), typeof(WsLib.wsRicettaDifferita.ricettaDifferitaPT), indirizzoBase, WsLib.wsRicettaDifferita.ricettaDifferitaPTClient.Percorso);
+            Ospita(typeof(AnnullaErogatoDiff), typeof(WsLib.wsAnnullaErogatoDiff.annullaErogatoDiffPT), indirizzoBase, WsLib.wsAnnullaErogatoDiff.annullaErogatoDiffPTClient.Percorso);
+            Ospita(typeof(SospendiErogato), typeof(WsLib.wsSospendiErogato.sospendiErogatoPT), indirizzoBase, WsLib.wsSospendiErogato.sospendiErogatoPTClient.Percorso);
+            Ospita(typeof(ReportErogatoMensile), typeof(WsLib.wsReportErogatoMensile.reportErogatoMensilePT), indirizzoBase, WsLib.wsReportErogatoMensile.reportErogatoMensilePTClient.Percorso);
             Ospita(typeof(AnnullaErogato), typeof(WsLib.wsAnnullaErogato.annullaErogatoPT), indirizzoBase, WsLib.wsAnnullaErogato.annullaErogatoPTClient.Percorso);
         }
 
@@ -55,6 +59,18 @@ namespace WsStub
             X509Certificate2 certificato = new X509Certificate2(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SanitelCF.pfx"), "wsstub");
             RSACryptoServiceProvider rsa = (RSACryptoServiceProvider)certificato.PrivateKey;
             return Encoding.UTF8.GetString(rsa.Decrypt(Convert.FromBase64String(valore), false));
+        }
+
+        /// <summary>Un archivio zip con un solo file di testo.</summary>
+        public static byte[] Zip(string nome, string testo)
+        {
+            using (MemoryStream memoria = new MemoryStream())
+            {
+                using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(memoria, System.IO.Compression.ZipArchiveMode.Create))
+                using (StreamWriter scrittore = new StreamWriter(zip.CreateEntry(nome).Open(), Encoding.UTF8))
+                    scrittore.Write(testo);
+                return memoria.ToArray();
+            }
         }
 
         /// <summary>Un PDF di una pagina con il testo dato.</summary>
