@@ -26,13 +26,14 @@ namespace WsLib
             if (!indirizzoBase.EndsWith("/")) indirizzoBase += "/";
         }
 
-        private T Crea<T, TCanale>(string percorso, string user, string password, string sessionId)
+        private T Crea<T, TCanale>(string percorso, string user, string password, string sessionId, WSMessageEncoding codifica = WSMessageEncoding.Text)
             where T : ClientBase<TCanale> where TCanale : class
         {
             Uri indirizzo = new Uri(new Uri(indirizzoBase), percorso);
             BasicHttpBinding binding = new BasicHttpBinding(indirizzo.Scheme == "https" ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.TransportCredentialOnly);
             binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.Basic;
             binding.MaxReceivedMessageSize = int.MaxValue;
+            binding.MessageEncoding = codifica;
             binding.SendTimeout = binding.ReceiveTimeout = TimeSpan.FromMinutes(2);
             T nuovo = (T)Activator.CreateInstance(typeof(T), binding, new EndpointAddress(indirizzo));
             nuovo.ClientCredentials.UserName.UserName = user;
@@ -80,6 +81,37 @@ namespace WsLib
         public wsReportErogatoMensile.reportErogatoMensilePTClient wsReportErogatoMensileClient(string user, string password, string sessionId)
         {
             return Crea<wsReportErogatoMensile.reportErogatoMensilePTClient, wsReportErogatoMensile.reportErogatoMensilePT>(wsReportErogatoMensile.reportErogatoMensilePTClient.Percorso, user, password, sessionId);
+        }
+
+        public wsVisualizzaPrescritto.visualizzaPrescrittoPTClient wsVisualizzaPrescrittoClient(string user, string password, string sessionId)
+        {
+            return Crea<wsVisualizzaPrescritto.visualizzaPrescrittoPTClient, wsVisualizzaPrescritto.visualizzaPrescrittoPT>(wsVisualizzaPrescritto.visualizzaPrescrittoPTClient.Percorso, user, password, sessionId);
+        }
+
+        public wsAnnullaPrescritto.annullaPrescrittoPTClient wsAnnullaPrescrittoClient(string user, string password, string sessionId)
+        {
+            return Crea<wsAnnullaPrescritto.annullaPrescrittoPTClient, wsAnnullaPrescritto.annullaPrescrittoPT>(wsAnnullaPrescritto.annullaPrescrittoPTClient.Percorso, user, password, sessionId);
+        }
+
+        public wsInvioPrescritto.invioPrescrittoPTClient wsInvioPrescrittoClient(string user, string password, string sessionId)
+        {
+            return Crea<wsInvioPrescritto.invioPrescrittoPTClient, wsInvioPrescritto.invioPrescrittoPT>(wsInvioPrescritto.invioPrescrittoPTClient.Percorso, user, password, sessionId);
+        }
+
+        public wsInterrogaNREUtilizzati.interrogaNreUtilizzatiPTClient wsInterrogaNREUtilizzatiClient(string user, string password, string sessionId)
+        {
+            return Crea<wsInterrogaNREUtilizzati.interrogaNreUtilizzatiPTClient, wsInterrogaNREUtilizzati.interrogaNreUtilizzatiPT>(wsInterrogaNREUtilizzati.interrogaNreUtilizzatiPTClient.Percorso, user, password, sessionId);
+        }
+
+        public wsEsitoInvioDatiSpesa730.EsitoInvioDatiSpesa730Client wsEsitoInvioDatiSpesa730Client(string user, string password, string sessionId)
+        {
+            return Crea<wsEsitoInvioDatiSpesa730.EsitoInvioDatiSpesa730Client, wsEsitoInvioDatiSpesa730.EsitoInvioDatiSpesa730>(wsEsitoInvioDatiSpesa730.EsitoInvioDatiSpesa730Client.Percorso, user, password, sessionId);
+        }
+
+        public wsInvioTelematicoSpeseSanitarie730.InvioTelematicoSS730pMtomClient wsInvioTelematicoSpeseSanitarie730Client(string user, string password, string sessionId)
+        {
+            return Crea<wsInvioTelematicoSpeseSanitarie730.InvioTelematicoSS730pMtomClient, wsInvioTelematicoSpeseSanitarie730.InvioTelematicoSS730pMtom>(
+                wsInvioTelematicoSpeseSanitarie730.InvioTelematicoSS730pMtomClient.Percorso, user, password, sessionId, WSMessageEncoding.Mtom);
         }
 
         public void Dispose()

@@ -1,4 +1,4 @@
-// Servizio di ricerca della ricetta da parte dell'erogatore (visualizzaRicetta).
+// Servizio di ricerca della ricetta da parte dell'erogatore (visualizzaRicetta, elencoRicette).
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Xml.Serialization;
@@ -11,6 +11,9 @@ namespace WsLib.wsRicettaRicercaErogatore
     {
         [OperationContract(Action = "http://ricercaerogatore.wsdl.dem.sanita.finanze.it/visualizzaRicetta")]
         VisualizzaRicettaRicevuta visualizzaRicetta(VisualizzaRicettaRichiesta VisualizzaRicettaRichiesta);
+
+        [OperationContract(Action = "http://ricercaerogatore.wsdl.dem.sanita.finanze.it/elencoRicette")]
+        ElencoRicetteRicevuta elencoRicette(ElencoRicetteRichiesta ElencoRicetteRichiesta);
     }
 
     public class ricercaErogatorePTClient : ClientBase<ricercaErogatorePT>, ricercaErogatorePT
@@ -22,6 +25,11 @@ namespace WsLib.wsRicettaRicercaErogatore
         public VisualizzaRicettaRicevuta visualizzaRicetta(VisualizzaRicettaRichiesta VisualizzaRicettaRichiesta)
         {
             return Channel.visualizzaRicetta(VisualizzaRicettaRichiesta);
+        }
+
+        public ElencoRicetteRicevuta elencoRicette(ElencoRicetteRichiesta ElencoRicetteRichiesta)
+        {
+            return Channel.elencoRicette(ElencoRicetteRichiesta);
         }
     }
 
@@ -136,6 +144,37 @@ namespace WsLib.wsRicettaRicercaErogatore
         public string dispFust1 { get; set; }
         public string dispFust2 { get; set; }
         public string dispFust3 { get; set; }
+    }
+
+    public class ElencoRicetteRichiesta
+    {
+        public string pinCode { get; set; }
+        public string codiceRegioneErogatore { get; set; }
+        public string codiceAslErogatore { get; set; }
+        public string codiceSsaErogatore { get; set; }
+        public string cfAssistito { get; set; }
+        public string nre { get; set; }
+        public string dataPeriodoDal { get; set; }
+        public string dataPeriodoAl { get; set; }
+        public string statoRicetta { get; set; }
+        public string tipoData { get; set; }
+    }
+
+    public class ElencoRicetteRicevuta
+    {
+        public string codEsitoElencoRicette { get; set; }
+        public RicettaElenco[] ElencoRicette { get; set; }
+        public ErroreRicetta[] ElencoErroriRicette { get; set; }
+        public Comunicazione[] ElencoComunicazioni { get; set; }
+    }
+
+    public class RicettaElenco
+    {
+        public string nre { get; set; }
+        public string dataPresaCarico { get; set; }
+        public string dataErogazione { get; set; }
+        public string statoRicetta { get; set; }
+        public string storico { get; set; }
     }
 
     public class ErroreRicetta

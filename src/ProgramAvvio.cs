@@ -124,6 +124,13 @@ namespace ConsoleApplication1
                 case WSSospendiErogato: SospendiErogatoRichiesta(); break;
                 case WSReportErogatoMensile: ReportErogatoMensile(); break;
                 case WSRicettaRicercaErogatore: RicettaRicercaErogatore(); break;
+                case WSVisualizzaPrescritto: VisualizzaPrescrittoRichiesta(); break;
+                case WSInvioPrescritto: InviaPrescritto(); break;
+                case WSAnnullaPrescritto: AnnullaPrescrittoRichiesta(); break;
+                case WSInterrogaNREUtilizzati: InterrogaNREUtilizzati(); break;
+                case WSElencoRicette: ElencoRicette(); break;
+                case wsInvioTelematicoSpeseSanitarie730: InvioTelematicoSpeseSanitarie730(); break;
+                case wsEsitoInvioDatiSpesa730: EsitoInvioDatiSpesa730(); break;
                 default:
                     ScriviUscita("[BLOCCO]\r\nMessaggio=Servizio " + GTipoWS.ToString() + " sconosciuto\r\n");
                     break;

@@ -3,7 +3,7 @@ using WsLib.wsRicettaRicercaErogatore;
 
 namespace WsStub
 {
-    public class RicercaErogatore : ricercaErogatorePT
+    public partial class RicercaErogatore : ricercaErogatorePT
     {
         public VisualizzaRicettaRicevuta visualizzaRicetta(VisualizzaRicettaRichiesta richiesta)
         {

@@ -33,6 +33,12 @@ namespace WsStub
             Ospita(typeof(AnnullaErogatoDiff), typeof(WsLib.wsAnnullaErogatoDiff.annullaErogatoDiffPT), indirizzoBase, WsLib.wsAnnullaErogatoDiff.annullaErogatoDiffPTClient.Percorso);
             Ospita(typeof(SospendiErogato), typeof(WsLib.wsSospendiErogato.sospendiErogatoPT), indirizzoBase, WsLib.wsSospendiErogato.sospendiErogatoPTClient.Percorso);
             Ospita(typeof(ReportErogatoMensile), typeof(WsLib.wsReportErogatoMensile.reportErogatoMensilePT), indirizzoBase, WsLib.wsReportErogatoMensile.reportErogatoMensilePTClient.Percorso);
+            Invio730.Avvia(indirizzoBase);
+            Ospita(typeof(InvioPrescritto), typeof(WsLib.wsInvioPrescritto.invioPrescrittoPT), indirizzoBase, WsLib.wsInvioPrescritto.invioPrescrittoPTClient.Percorso);
+            Ospita(typeof(VisualizzaPrescritto), typeof(WsLib.wsVisualizzaPrescritto.visualizzaPrescrittoPT), indirizzoBase, WsLib.wsVisualizzaPrescritto.visualizzaPrescrittoPTClient.Percorso);
+            Ospita(typeof(AnnullaPrescritto), typeof(WsLib.wsAnnullaPrescritto.annullaPrescrittoPT), indirizzoBase, WsLib.wsAnnullaPrescritto.annullaPrescrittoPTClient.Percorso);
+            Ospita(typeof(InterrogaNreUtilizzati), typeof(WsLib.wsInterrogaNREUtilizzati.interrogaNreUtilizzatiPT), indirizzoBase, WsLib.wsInterrogaNREUtilizzati.interrogaNreUtilizzatiPTClient.Percorso);
+            Ospita(typeof(EsitoSpese730), typeof(WsLib.wsEsitoInvioDatiSpesa730.EsitoInvioDatiSpesa730), indirizzoBase, WsLib.wsEsitoInvioDatiSpesa730.EsitoInvioDatiSpesa730Client.Percorso);
             Ospita(typeof(AnnullaErogato), typeof(WsLib.wsAnnullaErogato.annullaErogatoPT), indirizzoBase, WsLib.wsAnnullaErogato.annullaErogatoPTClient.Percorso);
         }
 
@@ -48,6 +54,7 @@ namespace WsStub
 
         public static void Ferma()
         {
+            Invio730.Ferma();
             foreach (ServiceHost host in hosts) host.Close();
             hosts.Clear();
         }
