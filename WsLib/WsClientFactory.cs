@@ -114,6 +114,26 @@ namespace WsLib
                 wsInvioTelematicoSpeseSanitarie730.InvioTelematicoSS730pMtomClient.Percorso, user, password, sessionId, WSMessageEncoding.Mtom);
         }
 
+        public wsDettaglioErrori730.DettaglioErrori730Client wsDettaglioErrori730Client(string user, string password, string sessionId)
+        {
+            return Crea<wsDettaglioErrori730.DettaglioErrori730Client, wsDettaglioErrori730.DettaglioErrori730>(wsDettaglioErrori730.DettaglioErrori730Client.Percorso, user, password, sessionId);
+        }
+
+        public wsRicevutaPdf730.RicevutaPdf730Client wsRicevutaPdf730Client(string user, string password, string sessionId)
+        {
+            return Crea<wsRicevutaPdf730.RicevutaPdf730Client, wsRicevutaPdf730.RicevutaPdf730>(wsRicevutaPdf730.RicevutaPdf730Client.Percorso, user, password, sessionId);
+        }
+
+        public wsReportMensile730.ReportMensile730pPortClient wsReportMensile730Client(string user, string password, string sessionId)
+        {
+            return Crea<wsReportMensile730.ReportMensile730pPortClient, wsReportMensile730.ReportMensile730p>(wsReportMensile730.ReportMensile730pPortClient.Percorso, user, password, sessionId);
+        }
+
+        public wsInterrogazionePuntuale730.InterrogazionePuntuale730pPortClient wsInterrogazionePuntuale730Client(string user, string password, string sessionId)
+        {
+            return Crea<wsInterrogazionePuntuale730.InterrogazionePuntuale730pPortClient, wsInterrogazionePuntuale730.InterrogazionePuntuale730p>(wsInterrogazionePuntuale730.InterrogazionePuntuale730pPortClient.Percorso, user, password, sessionId);
+        }
+
         public void Dispose()
         {
             if (client == null) return;

@@ -131,6 +131,10 @@ namespace ConsoleApplication1
                 case WSElencoRicette: ElencoRicette(); break;
                 case wsInvioTelematicoSpeseSanitarie730: InvioTelematicoSpeseSanitarie730(); break;
                 case wsEsitoInvioDatiSpesa730: EsitoInvioDatiSpesa730(); break;
+                case wsDettaglioErrori730: DettaglioErrori730(); break;
+                case wsRicevutaPdf730: RicevutaPdf730(); break;
+                case wsReportMensile730: ReportMensile730(); break;
+                case wsInterrogazionePuntuale730: InterrogazionePuntuale730(); break;
                 default:
                     ScriviUscita("[BLOCCO]\r\nMessaggio=Servizio " + GTipoWS.ToString() + " sconosciuto\r\n");
                     break;

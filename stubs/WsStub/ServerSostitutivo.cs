@@ -34,6 +34,10 @@ namespace WsStub
             Ospita(typeof(SospendiErogato), typeof(WsLib.wsSospendiErogato.sospendiErogatoPT), indirizzoBase, WsLib.wsSospendiErogato.sospendiErogatoPTClient.Percorso);
             Ospita(typeof(ReportErogatoMensile), typeof(WsLib.wsReportErogatoMensile.reportErogatoMensilePT), indirizzoBase, WsLib.wsReportErogatoMensile.reportErogatoMensilePTClient.Percorso);
             Invio730.Avvia(indirizzoBase);
+            Ospita(typeof(DettaglioErrori730), typeof(WsLib.wsDettaglioErrori730.DettaglioErrori730), indirizzoBase, WsLib.wsDettaglioErrori730.DettaglioErrori730Client.Percorso);
+            Ospita(typeof(RicevutaPdf730), typeof(WsLib.wsRicevutaPdf730.RicevutaPdf730), indirizzoBase, WsLib.wsRicevutaPdf730.RicevutaPdf730Client.Percorso);
+            Ospita(typeof(ReportMensile730), typeof(WsLib.wsReportMensile730.ReportMensile730p), indirizzoBase, WsLib.wsReportMensile730.ReportMensile730pPortClient.Percorso);
+            Ospita(typeof(InterrogazionePuntuale730), typeof(WsLib.wsInterrogazionePuntuale730.InterrogazionePuntuale730p), indirizzoBase, WsLib.wsInterrogazionePuntuale730.InterrogazionePuntuale730pPortClient.Percorso);
             Ospita(typeof(InvioPrescritto), typeof(WsLib.wsInvioPrescritto.invioPrescrittoPT), indirizzoBase, WsLib.wsInvioPrescritto.invioPrescrittoPTClient.Percorso);
             Ospita(typeof(VisualizzaPrescritto), typeof(WsLib.wsVisualizzaPrescritto.visualizzaPrescrittoPT), indirizzoBase, WsLib.wsVisualizzaPrescritto.visualizzaPrescrittoPTClient.Percorso);
             Ospita(typeof(AnnullaPrescritto), typeof(WsLib.wsAnnullaPrescritto.annullaPrescrittoPT), indirizzoBase, WsLib.wsAnnullaPrescritto.annullaPrescrittoPTClient.Percorso);

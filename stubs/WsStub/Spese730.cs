@@ -81,11 +81,27 @@ namespace WsStub
             return xml.ToString();
         }
 
-        /// <summary>Una riga del file è accolta se ha il codice fiscale di 16 caratteri, la data, il tipo e un importo.</summary>
-        public static bool RigaValida(string riga)
+        /// <summary>Il motivo per cui una riga del file (pIva;dataEmissione;dispositivo;numDocumento;cfCittadino;tipoSpesa;importo) non è accolta, o null.</summary>
+        public static string ErroreRiga(string riga)
         {
             string[] campi = riga.Split(';');
-            return campi.Length == 4 && campi[0].Trim().Length == 16 && Archivio.Importo(campi[3]) > 0;
+            DateTime data;
+            int dispositivo;
+            if (campi.Length != 7) return "attesi 7 campi";
+            if (!DateTime.TryParse(campi[1], out data) || !int.TryParse(campi[2], out dispositivo)) return "data o dispositivo non validi";
+            if (campi[4].Trim().Length != 16) return "codice fiscale non valido";
+            return Archivio.Importo(campi[6]) > 0 ? null : "importo non valido";
+        }
+
+        public static bool RigaValida(string riga)
+        {
+            return ErroreRiga(riga) == null;
+        }
+
+        public static Invio730Tenuto Cerca(string protocollo)
+        {
+            Invio730Tenuto invio;
+            return Invii.TryGetValue((protocollo ?? "").Trim(), out invio) ? invio : null;
         }
 
         public static void Ferma()

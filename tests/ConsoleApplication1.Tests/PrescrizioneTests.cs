@@ -112,7 +112,7 @@ namespace ConsoleApplication1.Tests
 
         public static string Invia730(string cartella)
         {
-            File.WriteAllText(Path.Combine(cartella, "spese.csv"), "RSSMRA80A01H501U;2026-11-03;SR;12.50\r\nVRDLGI75B02F205Z;2026-11-04;FC;40.00\r\nERRATO;2026-11-05;FC;1\r\n");
+            File.WriteAllText(Path.Combine(cartella, "spese.csv"), "01234567890;2026-11-03;1;A100;RSSMRA80A01H501U;SR;12.50\r\n01234567890;2026-11-04;1;A101;VRDLGI75B02F205Z;FC;40.00\r\n01234567890;2026-11-05;1;A102;ERRATO;FC;1\r\n");
             return Esecuzione.EseguiIn(cartella, 20, "NomeFileAllegato=" + Path.Combine(cartella, "spese.csv"), "PincodeInvianteCifrato=1234567890", "CodiceAsl=101", "CodiceRegione=080", "CodiceSSA=654321", "CfProprietario=PRPPRP60A01H501A", "Opzionale1=", "Opzionale2=", "Opzionale3=");
         }
 
@@ -127,7 +127,7 @@ namespace ConsoleApplication1.Tests
         {
             string uscita = Invia730(Esecuzione.Cartella());
             Assert.StartsWith("[20]\r\nProtocollo=", uscita);
-            Assert.Contains("NomeFileAllegato=spese.csv\r\nDimensioneFileAllegato=100\r\nCodEsito=000\r\n", uscita);
+            Assert.Contains("NomeFileAllegato=spese.csv\r\nDimensioneFileAllegato=157\r\nCodEsito=000\r\n", uscita);
             string protocollo = Protocollo(uscita);
             Assert.Equal(17, protocollo.Length);
 
