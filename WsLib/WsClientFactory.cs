@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
@@ -132,6 +133,61 @@ namespace WsLib
         public wsInterrogazionePuntuale730.InterrogazionePuntuale730pPortClient wsInterrogazionePuntuale730Client(string user, string password, string sessionId)
         {
             return Crea<wsInterrogazionePuntuale730.InterrogazionePuntuale730pPortClient, wsInterrogazionePuntuale730.InterrogazionePuntuale730p>(wsInterrogazionePuntuale730.InterrogazionePuntuale730pPortClient.Percorso, user, password, sessionId);
+        }
+
+        /// <summary>
+        /// Il certificato CNS con quel numero di serie nell'archivio "My" dell'utente corrente, con la sua chiave privata; null se manca.
+        /// </summary>
+        private static X509Certificate2 CertificatoCNS(string numeroDiSerieCNS)
+        {
+            X509Store archivio = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            archivio.Open(OpenFlags.ReadOnly);
+            try
+            {
+                string seriale = (numeroDiSerieCNS ?? "").Replace(" ", "").Replace(":", "").TrimStart('0').ToUpperInvariant();
+                foreach (X509Certificate2 certificato in archivio.Certificates)
+                    if (seriale != "" && certificato.SerialNumber.TrimStart('0').ToUpperInvariant() == seriale && certificato.HasPrivateKey) return certificato;
+                return null;
+            }
+            finally
+            {
+                archivio.Close();
+            }
+        }
+
+        private T CreaFSE<T, TCanale>(string percorso, string user, string password, string numeroDiSerieCNS, string pinCNS, string sessionId)
+            where T : ClientBase<TCanale> where TCanale : class
+        {
+            X509Certificate2 certificato = CertificatoCNS(numeroDiSerieCNS);
+            if (certificato == null) return null;
+            T nuovo = Crea<T, TCanale>(percorso, user, password, sessionId);
+            nuovo.ClientCredentials.ClientCertificate.Certificate = certificato;
+            return nuovo;
+        }
+
+        public wsFSEComunicazioneConsensi.comunicazioneConsensiPTClient wsFSEComunicazioneConsensiClient(string user, string password, string numeroDiSerieCNS, string pinCNS, string sessionId)
+        {
+            return CreaFSE<wsFSEComunicazioneConsensi.comunicazioneConsensiPTClient, wsFSEComunicazioneConsensi.comunicazioneConsensiPT>(wsFSEComunicazioneConsensi.comunicazioneConsensiPTClient.Percorso, user, password, numeroDiSerieCNS, pinCNS, sessionId);
+        }
+
+        public wsFSEComunicazioneInformativa.comunicazioneInformativaPTClient wsFSEComunicazioneInformativaClient(string user, string password, string numeroDiSerieCNS, string pinCNS, string sessionId)
+        {
+            return CreaFSE<wsFSEComunicazioneInformativa.comunicazioneInformativaPTClient, wsFSEComunicazioneInformativa.comunicazioneInformativaPT>(wsFSEComunicazioneInformativa.comunicazioneInformativaPTClient.Percorso, user, password, numeroDiSerieCNS, pinCNS, sessionId);
+        }
+
+        public wsFSERecuperoInformativa.recuperoInformativaPTClient wsFSERecuperoInformativaClient(string user, string password, string numeroDiSerieCNS, string pinCNS, string sessionId)
+        {
+            return CreaFSE<wsFSERecuperoInformativa.recuperoInformativaPTClient, wsFSERecuperoInformativa.recuperoInformativaPT>(wsFSERecuperoInformativa.recuperoInformativaPTClient.Percorso, user, password, numeroDiSerieCNS, pinCNS, sessionId);
+        }
+
+        public wsFSEStatoConsensi.statoConsensiPTClient wsFSEStatoConsensiClient(string user, string password, string numeroDiSerieCNS, string pinCNS, string sessionId)
+        {
+            return CreaFSE<wsFSEStatoConsensi.statoConsensiPTClient, wsFSEStatoConsensi.statoConsensiPT>(wsFSEStatoConsensi.statoConsensiPTClient.Percorso, user, password, numeroDiSerieCNS, pinCNS, sessionId);
+        }
+
+        public wsFSEEsitoCaricamentoDocumento.esitoCaricamentoDocumentoPTClient wsFSEEsitoCaricamentoDocumentoClient(string user, string password, string numeroDiSerieCNS, string pinCNS, string sessionId)
+        {
+            return CreaFSE<wsFSEEsitoCaricamentoDocumento.esitoCaricamentoDocumentoPTClient, wsFSEEsitoCaricamentoDocumento.esitoCaricamentoDocumentoPT>(wsFSEEsitoCaricamentoDocumento.esitoCaricamentoDocumentoPTClient.Percorso, user, password, numeroDiSerieCNS, pinCNS, sessionId);
         }
 
         public void Dispose()

@@ -6,21 +6,9 @@ using System.ServiceModel;
 
 using WsLib;
 
-using WsLib.wsDeRe;
-using WsLib.wsDummy;
-using WsLib.wsAssistito;
-using WsLib.wsNotifiche;
-using WsLib.wsGeneraNotifica;
 using WsLib.wsFSEComunicazioneConsensi;
 using WsLib.wsFSEComunicazioneInformativa;
-using WsLib.wsFSERecuperoDocumento;
 using WsLib.wsFSERecuperoInformativa;
-using WsLib.wsFSEService;
-using WsLib.wsPrescrizioni;
-using WsLib.wsEsenzioni;
-using WsLib.ws970;
-using WsLib.wsDeRe29889;
-using WsLib.wsFascicoloSanitarioElettronico;
 using System.Net;
 using Microsoft.Win32;
 using System.Runtime.Remoting.Messaging;

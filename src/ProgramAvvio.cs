@@ -135,6 +135,11 @@ namespace ConsoleApplication1
                 case wsRicevutaPdf730: RicevutaPdf730(); break;
                 case wsReportMensile730: ReportMensile730(); break;
                 case wsInterrogazionePuntuale730: InterrogazionePuntuale730(); break;
+                case wsFSERecuperoInformativa: FSERecuperoInformativa(); break;
+                case wsFSEComunicazioneConsensi: FSEComunicazioneConsensi(); break;
+                case wsFSEComunicazioneInformativa: FSEComunicazioneInformativa(); break;
+                case wsFSEEsitoCaricamentoDocumento: FSEEsitoCaricamentoDocumento(); break;
+                case wsFSEStatoConsensi: FSEStatoConsensi(); break;
                 default:
                     ScriviUscita("[BLOCCO]\r\nMessaggio=Servizio " + GTipoWS.ToString() + " sconosciuto\r\n");
                     break;

@@ -34,6 +34,11 @@ namespace WsStub
             Ospita(typeof(SospendiErogato), typeof(WsLib.wsSospendiErogato.sospendiErogatoPT), indirizzoBase, WsLib.wsSospendiErogato.sospendiErogatoPTClient.Percorso);
             Ospita(typeof(ReportErogatoMensile), typeof(WsLib.wsReportErogatoMensile.reportErogatoMensilePT), indirizzoBase, WsLib.wsReportErogatoMensile.reportErogatoMensilePTClient.Percorso);
             Invio730.Avvia(indirizzoBase);
+            Ospita(typeof(ComunicazioneConsensi), typeof(WsLib.wsFSEComunicazioneConsensi.comunicazioneConsensiPT), indirizzoBase, WsLib.wsFSEComunicazioneConsensi.comunicazioneConsensiPTClient.Percorso);
+            Ospita(typeof(StatoConsensi), typeof(WsLib.wsFSEStatoConsensi.statoConsensiPT), indirizzoBase, WsLib.wsFSEStatoConsensi.statoConsensiPTClient.Percorso);
+            Ospita(typeof(ComunicazioneInformativa), typeof(WsLib.wsFSEComunicazioneInformativa.comunicazioneInformativaPT), indirizzoBase, WsLib.wsFSEComunicazioneInformativa.comunicazioneInformativaPTClient.Percorso);
+            Ospita(typeof(RecuperoInformativa), typeof(WsLib.wsFSERecuperoInformativa.recuperoInformativaPT), indirizzoBase, WsLib.wsFSERecuperoInformativa.recuperoInformativaPTClient.Percorso);
+            Ospita(typeof(EsitoCaricamentoDocumento), typeof(WsLib.wsFSEEsitoCaricamentoDocumento.esitoCaricamentoDocumentoPT), indirizzoBase, WsLib.wsFSEEsitoCaricamentoDocumento.esitoCaricamentoDocumentoPTClient.Percorso);
             Ospita(typeof(DettaglioErrori730), typeof(WsLib.wsDettaglioErrori730.DettaglioErrori730), indirizzoBase, WsLib.wsDettaglioErrori730.DettaglioErrori730Client.Percorso);
             Ospita(typeof(RicevutaPdf730), typeof(WsLib.wsRicevutaPdf730.RicevutaPdf730), indirizzoBase, WsLib.wsRicevutaPdf730.RicevutaPdf730Client.Percorso);
             Ospita(typeof(ReportMensile730), typeof(WsLib.wsReportMensile730.ReportMensile730p), indirizzoBase, WsLib.wsReportMensile730.ReportMensile730pPortClient.Percorso);

@@ -1,13 +1,29 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
 namespace ConsoleApplication1.Tests
 {
-    /// <summary>Ospita il server sostitutivo sulla porta di App.config per tutti i test.</summary>
+    /// <summary>
+    /// Ospita il server sostitutivo sulla porta di App.config per tutti i test e mette il certificato CNS sostitutivo
+    /// (con la sua chiave privata) nell'archivio "My" dell'utente di Mono, come dice il README.
+    /// </summary>
     public class ServerOspitato : IDisposable
     {
-        public ServerOspitato() { WsStub.ServerSostitutivo.Avvia(8732); }
+        public const string SerialeCNS = "5A17C0DE";
+
+        public ServerOspitato()
+        {
+            foreach (string azione in new[] { "-add -c", "-importKey" })
+                using (Process certmgr = Process.Start(new ProcessStartInfo("certmgr", azione + " -p cns My CNS.pfx") { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory }))
+                {
+                    certmgr.StandardOutput.ReadToEnd();
+                    certmgr.WaitForExit();
+                }
+            WsStub.ServerSostitutivo.Avvia(8732);
+        }
+
         public void Dispose() { WsStub.ServerSostitutivo.Ferma(); }
     }
 
