@@ -190,6 +190,32 @@ namespace WsLib
             return CreaFSE<wsFSEEsitoCaricamentoDocumento.esitoCaricamentoDocumentoPTClient, wsFSEEsitoCaricamentoDocumento.esitoCaricamentoDocumentoPT>(wsFSEEsitoCaricamentoDocumento.esitoCaricamentoDocumentoPTClient.Percorso, user, password, numeroDiSerieCNS, pinCNS, sessionId);
         }
 
+        public wsFSEComunicazioneMetadati.comunicazioneMetadatiPTClient wsFSEComunicazioneMetadatiClient(string user, string password, string numeroDiSerieCNS, string pinCNS, string sessionId)
+        {
+            return CreaFSE<wsFSEComunicazioneMetadati.comunicazioneMetadatiPTClient, wsFSEComunicazioneMetadati.comunicazioneMetadatiPT>(wsFSEComunicazioneMetadati.comunicazioneMetadatiPTClient.Percorso, user, password, numeroDiSerieCNS, pinCNS, sessionId);
+        }
+
+        public wsFSECancellazioneMetadati.cancellazioneMetadatiPTClient wsFSECancellazioneMetadatiClient(string user, string password, string numeroDiSerieCNS, string pinCNS, string sessionId)
+        {
+            return CreaFSE<wsFSECancellazioneMetadati.cancellazioneMetadatiPTClient, wsFSECancellazioneMetadati.cancellazioneMetadatiPT>(wsFSECancellazioneMetadati.cancellazioneMetadatiPTClient.Percorso, user, password, numeroDiSerieCNS, pinCNS, sessionId);
+        }
+
+        public wsFSERecuperoDocumento.recuperoDocumentoPTClient wsFSERecuperoDocumentoClient(string user, string password, string numeroDiSerieCNS, string pinCNS, string sessionId)
+        {
+            return CreaFSE<wsFSERecuperoDocumento.recuperoDocumentoPTClient, wsFSERecuperoDocumento.recuperoDocumentoPT>(wsFSERecuperoDocumento.recuperoDocumentoPTClient.Percorso, user, password, numeroDiSerieCNS, pinCNS, sessionId);
+        }
+
+        public wsFSERicercaDocumenti.ricercaDocumentiPTClient wsFSERicercaDocumentiClient(string user, string password, string numeroDiSerieCNS, string pinCNS, string sessionId)
+        {
+            return CreaFSE<wsFSERicercaDocumenti.ricercaDocumentiPTClient, wsFSERicercaDocumenti.ricercaDocumentiPT>(wsFSERicercaDocumenti.ricercaDocumentiPTClient.Percorso, user, password, numeroDiSerieCNS, pinCNS, sessionId);
+        }
+
+        public wsVisualizzazionePianoTerapeuticoAifa.visualizzazionePianoTerapeuticoAifaPTClient wsVisualizzazionePianoTerapeuticoAifaClient(string user, string password, string sessionId)
+        {
+            return Crea<wsVisualizzazionePianoTerapeuticoAifa.visualizzazionePianoTerapeuticoAifaPTClient, wsVisualizzazionePianoTerapeuticoAifa.visualizzazionePianoTerapeuticoAifaPT>(
+                wsVisualizzazionePianoTerapeuticoAifa.visualizzazionePianoTerapeuticoAifaPTClient.Percorso, user, password, sessionId);
+        }
+
         public void Dispose()
         {
             if (client == null) return;

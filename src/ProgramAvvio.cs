@@ -140,6 +140,11 @@ namespace ConsoleApplication1
                 case wsFSEComunicazioneInformativa: FSEComunicazioneInformativa(); break;
                 case wsFSEEsitoCaricamentoDocumento: FSEEsitoCaricamentoDocumento(); break;
                 case wsFSEStatoConsensi: FSEStatoConsensi(); break;
+                case wsFSEComunicazioneMetadati: FSEComunicazioneMetadati(); break;
+                case wsFSECancellazioneMetadati: FSECancellazioneMetadati(); break;
+                case wsFSERecuperoDocumento: FSERecuperoDocumento(); break;
+                case wsFSERicercaDocumenti: FSERicercaDocumenti(); break;
+                case wsVisualizzazionePianoTerapeuticoAifa: VisualizzazionePianoTerapeuticoAifa(); break;
                 default:
                     ScriviUscita("[BLOCCO]\r\nMessaggio=Servizio " + GTipoWS.ToString() + " sconosciuto\r\n");
                     break;

@@ -21,7 +21,7 @@ namespace WsStub
     {
         public string IdentificativoDocumento, IdentificativoTemporaneo, Assistito, Data, StatoElaborazione, MotivazioneScarto, NomeFile;
         public byte[] Contenuto;
-        public object Metadati;
+        public object Metadati, Opzioni;
     }
 
     public static class Fascicolo

@@ -34,6 +34,11 @@ namespace WsStub
             Ospita(typeof(SospendiErogato), typeof(WsLib.wsSospendiErogato.sospendiErogatoPT), indirizzoBase, WsLib.wsSospendiErogato.sospendiErogatoPTClient.Percorso);
             Ospita(typeof(ReportErogatoMensile), typeof(WsLib.wsReportErogatoMensile.reportErogatoMensilePT), indirizzoBase, WsLib.wsReportErogatoMensile.reportErogatoMensilePTClient.Percorso);
             Invio730.Avvia(indirizzoBase);
+            Ospita(typeof(ComunicazioneMetadati), typeof(WsLib.wsFSEComunicazioneMetadati.comunicazioneMetadatiPT), indirizzoBase, WsLib.wsFSEComunicazioneMetadati.comunicazioneMetadatiPTClient.Percorso);
+            Ospita(typeof(CancellazioneMetadati), typeof(WsLib.wsFSECancellazioneMetadati.cancellazioneMetadatiPT), indirizzoBase, WsLib.wsFSECancellazioneMetadati.cancellazioneMetadatiPTClient.Percorso);
+            Ospita(typeof(RecuperoDocumento), typeof(WsLib.wsFSERecuperoDocumento.recuperoDocumentoPT), indirizzoBase, WsLib.wsFSERecuperoDocumento.recuperoDocumentoPTClient.Percorso);
+            Ospita(typeof(RicercaDocumenti), typeof(WsLib.wsFSERicercaDocumenti.ricercaDocumentiPT), indirizzoBase, WsLib.wsFSERicercaDocumenti.ricercaDocumentiPTClient.Percorso);
+            Ospita(typeof(VisualizzazionePianoTerapeuticoAifa), typeof(WsLib.wsVisualizzazionePianoTerapeuticoAifa.visualizzazionePianoTerapeuticoAifaPT), indirizzoBase, WsLib.wsVisualizzazionePianoTerapeuticoAifa.visualizzazionePianoTerapeuticoAifaPTClient.Percorso);
             Ospita(typeof(ComunicazioneConsensi), typeof(WsLib.wsFSEComunicazioneConsensi.comunicazioneConsensiPT), indirizzoBase, WsLib.wsFSEComunicazioneConsensi.comunicazioneConsensiPTClient.Percorso);
             Ospita(typeof(StatoConsensi), typeof(WsLib.wsFSEStatoConsensi.statoConsensiPT), indirizzoBase, WsLib.wsFSEStatoConsensi.statoConsensiPTClient.Percorso);
             Ospita(typeof(ComunicazioneInformativa), typeof(WsLib.wsFSEComunicazioneInformativa.comunicazioneInformativaPT), indirizzoBase, WsLib.wsFSEComunicazioneInformativa.comunicazioneInformativaPTClient.Percorso);
@@ -80,11 +85,17 @@ namespace WsStub
         /// <summary>Un archivio zip con un solo file di testo.</summary>
         public static byte[] Zip(string nome, string testo)
         {
+            return Zip(nome, Encoding.UTF8.GetBytes(testo));
+        }
+
+        /// <summary>Un archivio zip con un solo file.</summary>
+        public static byte[] Zip(string nome, byte[] contenuto)
+        {
             using (MemoryStream memoria = new MemoryStream())
             {
                 using (System.IO.Compression.ZipArchive zip = new System.IO.Compression.ZipArchive(memoria, System.IO.Compression.ZipArchiveMode.Create))
-                using (StreamWriter scrittore = new StreamWriter(zip.CreateEntry(nome).Open(), Encoding.UTF8))
-                    scrittore.Write(testo);
+                using (Stream voce = zip.CreateEntry(nome).Open())
+                    voce.Write(contenuto, 0, contenuto.Length);
                 return memoria.ToArray();
             }
         }
