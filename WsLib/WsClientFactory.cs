@@ -216,6 +216,31 @@ namespace WsLib
                 wsVisualizzazionePianoTerapeuticoAifa.visualizzazionePianoTerapeuticoAifaPTClient.Percorso, user, password, sessionId);
         }
 
+        public wsAnnullamentoPianoTerapeuticoAifa.annullamentoPianoTerapeuticoAifaPTClient wsAnnullamentoPianoTerapeuticoAifaClient(string user, string password, string sessionId)
+        {
+            return Crea<wsAnnullamentoPianoTerapeuticoAifa.annullamentoPianoTerapeuticoAifaPTClient, wsAnnullamentoPianoTerapeuticoAifa.annullamentoPianoTerapeuticoAifaPT>(wsAnnullamentoPianoTerapeuticoAifa.annullamentoPianoTerapeuticoAifaPTClient.Percorso, user, password, sessionId);
+        }
+
+        public wsTrasmissionePianiTerapeuticiAifa.trasmissionePianiTerapeuticiAifaPTClient wsTrasmissionePianiTerapeuticiAifaClient(string user, string password, string sessionId)
+        {
+            return Crea<wsTrasmissionePianiTerapeuticiAifa.trasmissionePianiTerapeuticiAifaPTClient, wsTrasmissionePianiTerapeuticiAifa.trasmissionePianiTerapeuticiAifaPT>(wsTrasmissionePianiTerapeuticiAifa.trasmissionePianiTerapeuticiAifaPTClient.Percorso, user, password, sessionId);
+        }
+
+        public wsElencoProtocolliPianiTerapeutici.elencoProtocolliPianiTerapeuticiPTClient wsElencoProtocolliPianiTerapeuticiClient(string user, string password, string sessionId)
+        {
+            return Crea<wsElencoProtocolliPianiTerapeutici.elencoProtocolliPianiTerapeuticiPTClient, wsElencoProtocolliPianiTerapeutici.elencoProtocolliPianiTerapeuticiPT>(wsElencoProtocolliPianiTerapeutici.elencoProtocolliPianiTerapeuticiPTClient.Percorso, user, password, sessionId);
+        }
+
+        public wsGestorePassword.GestorePasswordClient wsCambiaPasswordClient(string user, string password, string sessionId)
+        {
+            return Crea<wsGestorePassword.GestorePasswordClient, wsGestorePassword.GestorePassword>(wsGestorePassword.GestorePasswordClient.Percorso, user, password, sessionId);
+        }
+
+        public wsGestorePassword.GestorePasswordClient wsCambiaPasswordScadutaClient(string user, string password, string sessionId)
+        {
+            return Crea<wsGestorePassword.GestorePasswordClient, wsGestorePassword.GestorePassword>(wsGestorePassword.GestorePasswordClient.Percorso, user, password, sessionId);
+        }
+
         public void Dispose()
         {
             if (client == null) return;

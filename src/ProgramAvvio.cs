@@ -145,6 +145,11 @@ namespace ConsoleApplication1
                 case wsFSERecuperoDocumento: FSERecuperoDocumento(); break;
                 case wsFSERicercaDocumenti: FSERicercaDocumenti(); break;
                 case wsVisualizzazionePianoTerapeuticoAifa: VisualizzazionePianoTerapeuticoAifa(); break;
+                case wsTrasmissionePianiTerapeuticiAifa: TrasmissionePianiTerapeuticiAifa(); break;
+                case wsAnnullamentoPianoTerapeuticoAifa: AnnullamentoPianoTerapeuticoAifa(); break;
+                case wsElencoProtocolliPianiTerapeutici: ElencoProtocolliPianiTerapeutici(); break;
+                case WSCambiaPassword: CambiaPassword(); break;
+                case WSCambiaPasswordScaduta: CambiaPasswordScaduta(); break;
                 default:
                     ScriviUscita("[BLOCCO]\r\nMessaggio=Servizio " + GTipoWS.ToString() + " sconosciuto\r\n");
                     break;

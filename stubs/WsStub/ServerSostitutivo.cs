@@ -34,6 +34,10 @@ namespace WsStub
             Ospita(typeof(SospendiErogato), typeof(WsLib.wsSospendiErogato.sospendiErogatoPT), indirizzoBase, WsLib.wsSospendiErogato.sospendiErogatoPTClient.Percorso);
             Ospita(typeof(ReportErogatoMensile), typeof(WsLib.wsReportErogatoMensile.reportErogatoMensilePT), indirizzoBase, WsLib.wsReportErogatoMensile.reportErogatoMensilePTClient.Percorso);
             Invio730.Avvia(indirizzoBase);
+            Ospita(typeof(TrasmissionePianiTerapeuticiAifa), typeof(WsLib.wsTrasmissionePianiTerapeuticiAifa.trasmissionePianiTerapeuticiAifaPT), indirizzoBase, WsLib.wsTrasmissionePianiTerapeuticiAifa.trasmissionePianiTerapeuticiAifaPTClient.Percorso);
+            Ospita(typeof(AnnullamentoPianoTerapeuticoAifa), typeof(WsLib.wsAnnullamentoPianoTerapeuticoAifa.annullamentoPianoTerapeuticoAifaPT), indirizzoBase, WsLib.wsAnnullamentoPianoTerapeuticoAifa.annullamentoPianoTerapeuticoAifaPTClient.Percorso);
+            Ospita(typeof(ElencoProtocolliPianiTerapeutici), typeof(WsLib.wsElencoProtocolliPianiTerapeutici.elencoProtocolliPianiTerapeuticiPT), indirizzoBase, WsLib.wsElencoProtocolliPianiTerapeutici.elencoProtocolliPianiTerapeuticiPTClient.Percorso);
+            Ospita(typeof(GestorePassword), typeof(WsLib.wsGestorePassword.GestorePassword), indirizzoBase, WsLib.wsGestorePassword.GestorePasswordClient.Percorso);
             Ospita(typeof(ComunicazioneMetadati), typeof(WsLib.wsFSEComunicazioneMetadati.comunicazioneMetadatiPT), indirizzoBase, WsLib.wsFSEComunicazioneMetadati.comunicazioneMetadatiPTClient.Percorso);
             Ospita(typeof(CancellazioneMetadati), typeof(WsLib.wsFSECancellazioneMetadati.cancellazioneMetadatiPT), indirizzoBase, WsLib.wsFSECancellazioneMetadati.cancellazioneMetadatiPTClient.Percorso);
             Ospita(typeof(RecuperoDocumento), typeof(WsLib.wsFSERecuperoDocumento.recuperoDocumentoPT), indirizzoBase, WsLib.wsFSERecuperoDocumento.recuperoDocumentoPTClient.Percorso);

@@ -47,8 +47,13 @@ namespace ConsoleApplication1.Tests
 
         public static string EseguiIn(string cartella, int codice, params string[] righe)
         {
+            return EseguiCome("utente", "password", cartella, codice, righe);
+        }
+
+        public static string EseguiCome(string utente, string password, string cartella, int codice, params string[] righe)
+        {
             File.WriteAllLines(Path.Combine(cartella, "WsLibInput.ini"), righe);
-            Program.LeggiArgomenti(new[] { codice.ToString(), cartella, "utente", "password" });
+            Program.LeggiArgomenti(new[] { codice.ToString(), cartella, utente, password });
             Program.Smista();
             string uscita = Path.Combine(cartella, "WsLibOutput.ini");
             return File.Exists(uscita) ? File.ReadAllText(uscita) : null;
