@@ -241,6 +241,36 @@ namespace WsLib
             return Crea<wsGestorePassword.GestorePasswordClient, wsGestorePassword.GestorePassword>(wsGestorePassword.GestorePasswordClient.Percorso, user, password, sessionId);
         }
 
+        public wsGestorePassword.GestorePasswordClient wsVerificaGiorniScadenzaClient(string user, string password, string sessionId)
+        {
+            return Crea<wsGestorePassword.GestorePasswordClient, wsGestorePassword.GestorePassword>(wsGestorePassword.GestorePasswordClient.Percorso, user, password, sessionId);
+        }
+
+        public wsGestorePassword.GestorePasswordClient wsRecuperaDomandeClient(string user, string password, string sessionId)
+        {
+            return Crea<wsGestorePassword.GestorePasswordClient, wsGestorePassword.GestorePassword>(wsGestorePassword.GestorePasswordClient.Percorso, user, password, sessionId);
+        }
+
+        public wsGestorePassword.GestorePasswordClient wsRipristinaPasswordClient(string user, string password, string sessionId)
+        {
+            return Crea<wsGestorePassword.GestorePasswordClient, wsGestorePassword.GestorePassword>(wsGestorePassword.GestorePasswordClient.Percorso, user, password, sessionId);
+        }
+
+        public wsSTSa2fService.authenticationserviceporttypeClient wsCheckTokenClient(string user, string password, string sessionId)
+        {
+            return Crea<wsSTSa2fService.authenticationserviceporttypeClient, wsSTSa2fService.authenticationserviceporttype>(wsSTSa2fService.authenticationserviceporttypeClient.Percorso, user, password, sessionId);
+        }
+
+        public wsSTSa2fService.authenticationserviceporttypeClient wsCreateAuthClient(string user, string password, string sessionId)
+        {
+            return Crea<wsSTSa2fService.authenticationserviceporttypeClient, wsSTSa2fService.authenticationserviceporttype>(wsSTSa2fService.authenticationserviceporttypeClient.Percorso, user, password, sessionId);
+        }
+
+        public wsSTSa2fService.authenticationserviceporttypeClient wsRevokeAuthClient(string user, string password, string sessionId)
+        {
+            return Crea<wsSTSa2fService.authenticationserviceporttypeClient, wsSTSa2fService.authenticationserviceporttype>(wsSTSa2fService.authenticationserviceporttypeClient.Percorso, user, password, sessionId);
+        }
+
         public void Dispose()
         {
             if (client == null) return;

@@ -13,6 +13,15 @@ namespace WsLib.wsGestorePassword
 
         [OperationContract(Action = "http://gestorepassword.wsdl.sanita.finanze.it/cambiaPasswordScaduta")]
         esitoOperazione cambiaPasswordScaduta(string pin, string nuovaPassword);
+
+        [OperationContract(Action = "http://gestorepassword.wsdl.sanita.finanze.it/verificaGiorniScadenza")]
+        esitoOperazioneGiorni verificaGiorniScadenza(string pin);
+
+        [OperationContract(Action = "http://gestorepassword.wsdl.sanita.finanze.it/recuperaDomande")]
+        esitoOperazioneDomande recuperaDomande(string pin);
+
+        [OperationContract(Action = "http://gestorepassword.wsdl.sanita.finanze.it/ripristinaPassword")]
+        esitoOperazione ripristinaPassword(string pin, string nuovaPassword, string risposta1, string risposta2);
     }
 
     public class GestorePasswordClient : ClientBase<GestorePassword>, GestorePassword
@@ -30,6 +39,21 @@ namespace WsLib.wsGestorePassword
         {
             return Channel.cambiaPasswordScaduta(pin, nuovaPassword);
         }
+
+        public esitoOperazioneGiorni verificaGiorniScadenza(string pin)
+        {
+            return Channel.verificaGiorniScadenza(pin);
+        }
+
+        public esitoOperazioneDomande recuperaDomande(string pin)
+        {
+            return Channel.recuperaDomande(pin);
+        }
+
+        public esitoOperazione ripristinaPassword(string pin, string nuovaPassword, string risposta1, string risposta2)
+        {
+            return Channel.ripristinaPassword(pin, nuovaPassword, risposta1, risposta2);
+        }
     }
 
     public class cambiaPasswordRequest
@@ -43,6 +67,39 @@ namespace WsLib.wsGestorePassword
     {
         public string pin { get; set; }
         public string nuovaPassword { get; set; }
+    }
+
+    public class verificaGiorniScadenzaRequest
+    {
+        public string pin { get; set; }
+    }
+
+    public class recuperaDomandeRequest
+    {
+        public string pin { get; set; }
+    }
+
+    public class ripristinaPasswordRequest
+    {
+        public string pin { get; set; }
+        public string nuovaPassword { get; set; }
+        public string risposta1 { get; set; }
+        public string risposta2 { get; set; }
+    }
+
+    public class esitoOperazioneGiorni
+    {
+        public int giorniAllaScadenza { get; set; }
+        public string codiceEsito { get; set; }
+        public string descrizioneEsito { get; set; }
+    }
+
+    public class esitoOperazioneDomande
+    {
+        public string domanda1 { get; set; }
+        public string domanda2 { get; set; }
+        public string codiceEsito { get; set; }
+        public string descrizioneEsito { get; set; }
     }
 
     public class esitoOperazione

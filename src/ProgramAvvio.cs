@@ -150,6 +150,12 @@ namespace ConsoleApplication1
                 case wsElencoProtocolliPianiTerapeutici: ElencoProtocolliPianiTerapeutici(); break;
                 case WSCambiaPassword: CambiaPassword(); break;
                 case WSCambiaPasswordScaduta: CambiaPasswordScaduta(); break;
+                case WSVerificaGiorniScadenza: VerificaGiorniScadenza(); break;
+                case WSRecuperaDomande: RecuperaDomande(); break;
+                case WSRipristinaPassword: RipristinaPassword(); break;
+                case wsCheckToken: CheckToken(); break;
+                case wsCreateAuth: CreateAuth(); break;
+                case wsRevokeAuth: RevokeAuth(); break;
                 default:
                     ScriviUscita("[BLOCCO]\r\nMessaggio=Servizio " + GTipoWS.ToString() + " sconosciuto\r\n");
                     break;

@@ -17,6 +17,8 @@ namespace WsStub
         public static void Main(string[] args)
         {
             int porta = args.Length > 0 ? int.Parse(args[0]) : 8731;
+            // Facoltativo: un file di utenti "utente;password;domanda1;risposta1;domanda2;risposta2", uno per riga.
+            if (args.Length > 1) foreach (string riga in File.ReadAllLines(args[1])) if (riga.Trim() != "") GestorePassword.Registra(riga);
             Avvia(porta);
             Console.WriteLine("WsStub in ascolto su http://127.0.0.1:" + porta + "/ (Invio per fermare)");
             if (Console.ReadLine() == null) System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
@@ -34,6 +36,7 @@ namespace WsStub
             Ospita(typeof(SospendiErogato), typeof(WsLib.wsSospendiErogato.sospendiErogatoPT), indirizzoBase, WsLib.wsSospendiErogato.sospendiErogatoPTClient.Percorso);
             Ospita(typeof(ReportErogatoMensile), typeof(WsLib.wsReportErogatoMensile.reportErogatoMensilePT), indirizzoBase, WsLib.wsReportErogatoMensile.reportErogatoMensilePTClient.Percorso);
             Invio730.Avvia(indirizzoBase);
+            Ospita(typeof(Autorizzazione), typeof(WsLib.wsSTSa2fService.authenticationserviceporttype), indirizzoBase, WsLib.wsSTSa2fService.authenticationserviceporttypeClient.Percorso);
             Ospita(typeof(TrasmissionePianiTerapeuticiAifa), typeof(WsLib.wsTrasmissionePianiTerapeuticiAifa.trasmissionePianiTerapeuticiAifaPT), indirizzoBase, WsLib.wsTrasmissionePianiTerapeuticiAifa.trasmissionePianiTerapeuticiAifaPTClient.Percorso);
             Ospita(typeof(AnnullamentoPianoTerapeuticoAifa), typeof(WsLib.wsAnnullamentoPianoTerapeuticoAifa.annullamentoPianoTerapeuticoAifaPT), indirizzoBase, WsLib.wsAnnullamentoPianoTerapeuticoAifa.annullamentoPianoTerapeuticoAifaPTClient.Percorso);
             Ospita(typeof(ElencoProtocolliPianiTerapeutici), typeof(WsLib.wsElencoProtocolliPianiTerapeutici.elencoProtocolliPianiTerapeuticiPT), indirizzoBase, WsLib.wsElencoProtocolliPianiTerapeutici.elencoProtocolliPianiTerapeuticiPTClient.Percorso);
