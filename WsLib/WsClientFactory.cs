@@ -162,6 +162,8 @@ namespace WsLib
             if (certificato == null) return null;
             T nuovo = Crea<T, TCanale>(percorso, user, password, sessionId);
             nuovo.ClientCredentials.ClientCertificate.Certificate = certificato;
+            // Su https la CNS va presentata nella negoziazione TLS; l'intestazione Basic la aggiunge IntestazioneSessione.
+            if (nuovo.Endpoint.Address.Uri.Scheme == "https") ((BasicHttpBinding)nuovo.Endpoint.Binding).Security.Transport.ClientCredentialType = HttpClientCredentialType.Certificate;
             return nuovo;
         }
 

@@ -206,8 +206,8 @@ namespace ConsoleApplication1
 			{
 				specStr = ReplaceString("SpecialitaAutore=", stringhe[34] as string);
 				// Replace is case-sensitive and matches anywhere in the text, not only at the
-				// start. "Dott.ssa" is removed before "Dott." so that "ssa" is not left behind.
-				specStr = specStr.Replace("Dr.", "").Replace("Dott.ssa", "").Replace("Dott.", "").Replace("Dottor.", "").Replace("Dottoressa", "").Replace("Dott", "").Replace("Dottor", "");
+				// start. "Dott.ssa" is removed before "Dott.", and "Dottoressa" and "Dottor" before "Dott", so that no "ssa" or "or" is left behind.
+				specStr = specStr.Replace("Dr.", "").Replace("Dott.ssa", "").Replace("Dott.", "").Replace("Dottor.", "").Replace("Dottoressa", "").Replace("Dottor", "").Replace("Dott", "");
 				specStr = specStr.Trim();
 				if (specStr.Length > 20)
 				{

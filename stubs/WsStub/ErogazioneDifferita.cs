@@ -21,6 +21,7 @@ namespace WsStub
     public class RicettaDifferita : Dif.ricettaDifferitaPT
     {
         public static readonly Dictionary<string, DifferitoTenuto> Differiti = new Dictionary<string, DifferitoTenuto>();
+        private static int numeroDifferiti;
 
         public Dif.InvioErogatoDiffRicevuta invioErogatoDiff(Dif.InvioErogatoDiffRichiesta richiesta)
         {
@@ -38,7 +39,7 @@ namespace WsStub
             {
                 DifferitoTenuto differito = new DifferitoTenuto
                 {
-                    IdRicetta = "D" + (Differiti.Count + 1).ToString("D9"), Nre = nre, Cf = ServerSostitutivo.Decifra(richiesta.cfAssistito),
+                    IdRicetta = "D" + (++numeroDifferiti).ToString("D9"), Nre = nre, Cf = ServerSostitutivo.Decifra(richiesta.cfAssistito),
                     Regione = richiesta.codiceRegioneErogatore, Asl = richiesta.codiceAslErogatore, Ssa = richiesta.codiceSsaErogatore,
                     DataRicezione = risposta.dataRicezione, CodAutenticazione = Archivio.Autenticazione(nre), Stato = "inviato",
                     Dettagli = richiesta.ElencoDettagliPrescrInviiDiffErogato
@@ -52,12 +53,12 @@ namespace WsStub
             return risposta;
         }
 
-        /// <summary>Il differito tenuto sotto l'NRE (e l'id ricetta, se dato), o null.</summary>
+        /// <summary>Il differito tenuto sotto l'NRE (e l'id ricetta, se non è null: un id vuoto non trova nulla), o null.</summary>
         public static DifferitoTenuto Cerca(string nre, string idRicetta)
         {
             DifferitoTenuto differito;
             if (!Differiti.TryGetValue((nre ?? "").Trim(), out differito)) return null;
-            return string.IsNullOrEmpty(idRicetta) || idRicetta.Trim() == differito.IdRicetta ? differito : null;
+            return idRicetta == null || idRicetta.Trim() == differito.IdRicetta ? differito : null;
         }
     }
 

@@ -30,6 +30,8 @@ namespace WsStub
         public static readonly Dictionary<string, string> InformativaConsensi = new Dictionary<string, string>();
         public static readonly Dictionary<string, InformativaTenuta> Informative = new Dictionary<string, InformativaTenuta>();
         public static readonly Dictionary<string, DocumentoFSE> Documenti = new Dictionary<string, DocumentoFSE>();
+        // Numeri progressivi degli identificativi dati: non si ripetono anche quando un elemento è sostituito o tolto.
+        public static int NumeroInformative, NumeroDocumenti;
     }
 
     public class ComunicazioneConsensi : Cc.comunicazioneConsensiPT
@@ -89,7 +91,7 @@ namespace WsStub
             {
                 InformativaTenuta tenuta = new InformativaTenuta
                 {
-                    Identificativo = "INF-" + organizzazione + "-" + (Fascicolo.Informative.Count + 1), Regione = richiesta.IdentificativoRegione,
+                    Identificativo = "INF-" + organizzazione + "-" + ++Fascicolo.NumeroInformative, Regione = richiesta.IdentificativoRegione,
                     TipoMimeInformativa = richiesta.TipoMimeInformativa, TipoMimeModulistica = richiesta.TipoMimeModulistica,
                     Informativa = richiesta.Informativa, Modulistica = richiesta.Modulistica
                 };

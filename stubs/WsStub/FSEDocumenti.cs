@@ -18,7 +18,7 @@ namespace WsStub
                 return new Cm.ComunicazioneMetadatiRicevuta { Esito = "1006", ElencoErrori = new[] { new Cm.ErroreFSE { codEsito = "1006", esito = string.IsNullOrEmpty(assistito) ? "Assistito mancante" : "Documento vuoto", tipoErrore = "E", fonte = "FSE" } } };
             lock (Fascicolo.Documenti)
             {
-                int numero = Fascicolo.Documenti.Count + 1;
+                int numero = ++Fascicolo.NumeroDocumenti;
                 DocumentoFSE documento = new DocumentoFSE
                 {
                     IdentificativoDocumento = !string.IsNullOrEmpty(metadato.IdentificativoDocumento) ? metadato.IdentificativoDocumento : "DOC-" + numero,

@@ -31,7 +31,7 @@ namespace WsStub
         /// <summary>Vero se la data (aaaa-mm-gg all'inizio) sta nel periodo; un estremo vuoto non limita.</summary>
         public static bool NelPeriodo(string data, string dal, string al)
         {
-            string giorno = data.Substring(0, 10);
+            string giorno = (data + "").PadRight(10).Substring(0, 10);
             return (string.IsNullOrEmpty(dal) || string.CompareOrdinal(giorno, dal.Trim()) >= 0) && (string.IsNullOrEmpty(al) || string.CompareOrdinal(giorno, al.Trim()) <= 0);
         }
 
@@ -128,7 +128,7 @@ namespace WsStub
                     && (string.IsNullOrEmpty(richiesta.cfMedico) || p.Richiesta.cfMedico1 == richiesta.cfMedico)
                     && (string.IsNullOrEmpty(cf) || p.Cf == cf)
                     && (string.IsNullOrEmpty(richiesta.tipoPrescr) || p.Richiesta.tipoPrescrizione == richiesta.tipoPrescr)
-                    && Prescritti.NelPeriodo(p.DataInserimento, richiesta.dataCompilazioneRicettaDal, richiesta.dataCompilazioneRicettaAl));
+                    && Prescritti.NelPeriodo(p.Richiesta.dataCompilazione, richiesta.dataCompilazioneRicettaDal, richiesta.dataCompilazioneRicettaAl));
                 return new Nre.InterrogaNreUtilRicevuta
                 {
                     codEsitoInterrogaNreUtilizzati = "0000",

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
 using Esito = WsLib.wsEsitoInvioDatiSpesa730;
 
@@ -30,15 +31,28 @@ namespace WsStub
             ascoltatore.BeginGetContext(Ricevi, ascoltatore);
         }
 
-        /// <summary>Il documento XML della richiesta: la parte radice del corpo multipart (MTOM), o il corpo intero.</summary>
+        /// <summary>
+        /// Il documento XML della richiesta: la parte radice del corpo multipart (MTOM), o il corpo intero.
+        /// Da 768 byte il client manda il documento in una parte binaria a sé, nominata da &lt;xop:Include href="cid:..."&gt;:
+        /// al suo posto si mettono i byte di quella parte in base64, come se fossero venuti in linea.
+        /// </summary>
         private static XmlDocument Leggi(byte[] corpo, string tipo)
         {
-            string testo = Encoding.UTF8.GetString(corpo);
+            // Latin-1 dà un carattere a ogni byte: le parti binarie restano intatte.
+            Encoding latino = Encoding.GetEncoding(28591);
+            string testo = latino.GetString(corpo);
             int inizio = testo.IndexOf("<s:Envelope", StringComparison.Ordinal);
             if (inizio < 0) inizio = testo.IndexOf("<", StringComparison.Ordinal);
             int fine = testo.IndexOf("Envelope>", inizio, StringComparison.Ordinal) + "Envelope>".Length;
             XmlDocument documento = new XmlDocument();
-            documento.LoadXml(testo.Substring(inizio, fine - inizio));
+            documento.LoadXml(Encoding.UTF8.GetString(latino.GetBytes(testo.Substring(inizio, fine - inizio))));
+            string confine = "\r\n--" + Regex.Match(tipo ?? "", "boundary=\"?([^\";]+)").Groups[1].Value;
+            foreach (XmlElement inclusione in documento.GetElementsByTagName("Include", "http://www.w3.org/2004/08/xop/include").Cast<XmlElement>().ToList())
+            {
+                int parte = testo.IndexOf("<" + Uri.UnescapeDataString(inclusione.GetAttribute("href").Substring("cid:".Length)) + ">", fine, StringComparison.Ordinal);
+                int dati = testo.IndexOf("\r\n\r\n", parte, StringComparison.Ordinal) + 4;
+                inclusione.ParentNode.InnerText = Convert.ToBase64String(latino.GetBytes(testo.Substring(dati, testo.IndexOf(confine, dati, StringComparison.Ordinal) - dati)));
+            }
             return documento;
         }
 

@@ -40,7 +40,7 @@ namespace ConsoleApplication1.Tests
             string pdf = File.ReadAllText(Path.Combine(cartella, "FilePdf.pdf"));
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains("Ricevuta protocollo " + protocollo + " file spese.csv", pdf);
-            Assert.Contains("inviati 3, accolti 2, errori 1", pdf);
+            Assert.Contains("inviati 23, accolti 22, errori 1", pdf);
             Assert.Contains("[ELENCOERRORI0]\r\nCodice=E02\r\n", Esecuzione.Esegui(23, "PinCode=1234567890", "Protocollo=99", "Opzionale1=", "Opzionale2=", "Opzionale3="));
         }
 
@@ -53,7 +53,7 @@ namespace ConsoleApplication1.Tests
                 "AnnoMese=" + DateTime.Now.ToString("yyyyMM"), "TipoEstrazione=1", "Opzionale1=", "Opzionale2=", "Opzionale3=");
             Assert.StartsWith("[24]\r\nCodEsitoChiamata=0\r\nFileCSV=" + cartella + "\\FileCsv.zip\r\n", uscita);
             Assert.Contains(protocollo + ";spese.csv;", Zip(Path.Combine(cartella, "FileCsv.zip")));
-            Assert.Contains(";3;2;1\r\n", Zip(Path.Combine(cartella, "FileCsv.zip")));
+            Assert.Contains(";23;22;1\r\n", Zip(Path.Combine(cartella, "FileCsv.zip")));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace ConsoleApplication1.Tests
@@ -112,7 +113,9 @@ namespace ConsoleApplication1.Tests
 
         public static string Invia730(string cartella)
         {
-            File.WriteAllText(Path.Combine(cartella, "spese.csv"), "01234567890;2026-11-03;1;A100;RSSMRA80A01H501U;SR;12.50\r\n01234567890;2026-11-04;1;A101;VRDLGI75B02F205Z;FC;40.00\r\n01234567890;2026-11-05;1;A102;ERRATO;FC;1\r\n");
+            File.WriteAllText(Path.Combine(cartella, "spese.csv"), "01234567890;2026-11-03;1;A100;RSSMRA80A01H501U;SR;12.50\r\n01234567890;2026-11-04;1;A101;VRDLGI75B02F205Z;FC;40.00\r\n01234567890;2026-11-05;1;A102;ERRATO;FC;1\r\n"
+                // Da 768 byte il client manda il file in una parte MTOM a sé (xop:Include).
+                + string.Concat(Enumerable.Range(100, 20).Select(n => "01234567890;2026-11-06;1;B" + n + ";RSSMRA80A01H501U;SR;10.00\r\n")));
             return Esecuzione.EseguiIn(cartella, 20, "NomeFileAllegato=" + Path.Combine(cartella, "spese.csv"), "PincodeInvianteCifrato=1234567890", "CodiceAsl=101", "CodiceRegione=080", "CodiceSSA=654321", "CfProprietario=PRPPRP60A01H501A", "Opzionale1=", "Opzionale2=", "Opzionale3=");
         }
 
@@ -127,14 +130,14 @@ namespace ConsoleApplication1.Tests
         {
             string uscita = Invia730(Esecuzione.Cartella());
             Assert.StartsWith("[20]\r\nProtocollo=", uscita);
-            Assert.Contains("NomeFileAllegato=spese.csv\r\nDimensioneFileAllegato=157\r\nCodEsito=000\r\n", uscita);
+            Assert.Contains("NomeFileAllegato=spese.csv\r\nDimensioneFileAllegato=1297\r\nCodEsito=000\r\n", uscita);
             string protocollo = Protocollo(uscita);
             Assert.Equal(17, protocollo.Length);
 
             uscita = Esecuzione.Esegui(21, "PinCode=1234567890", "DataInizio=", "DataFine=", "Protocollo=" + protocollo);
             Assert.StartsWith("[21]\r\nEsitoChiamata=0\r\n", uscita);
             Assert.Contains("[ELENCOESITI0]\r\nProtocollo=" + protocollo + "\r\n", uscita);
-            Assert.Contains("nInviati=3\r\nnAccolti=2\r\nnWarnings=0\r\nnErrori=1\r\n", uscita);
+            Assert.Contains("nInviati=23\r\nnAccolti=22\r\nnWarnings=0\r\nnErrori=1\r\n", uscita);
             Assert.Contains("[ELENCOERRORI0]\r\nCodice=E01\r\n", Esecuzione.Esegui(21, "PinCode=1234567890", "DataInizio=", "DataFine=", "Protocollo=99"));
         }
 
