@@ -272,12 +272,13 @@ namespace ConsoleApplication1
 			}
 			}
 			metadato.RiferimentoDocPrescr = new string[lunMoltStr];
-			// Second pass: copy from the first lunMoltStr positions of the block, using the same
-			// index as in the array.
-			for (int i = 0 ; i<lunMoltStr ; i++){
+			// Second pass: copy the filled lines of the whole block, in file order, one after the
+			// other into the array.
+			int riempiti = 0;
+			for (int i = 0 ; i<5 ; i++){
 			if (ReplaceString("RiferimentoDocPrescr=", stringhe[i+wsFSERecuperoDocumento] as string) != "")
 			{
-				metadato.RiferimentoDocPrescr[i] = ReplaceString("RiferimentoDocPrescr=", stringhe[i+wsFSERecuperoDocumento] as string);
+				metadato.RiferimentoDocPrescr[riempiti++] = ReplaceString("RiferimentoDocPrescr=", stringhe[i+wsFSERecuperoDocumento] as string);
 			}
 			}
 			if (ReplaceString("ConservazioneSost=", stringhe[51] as string) != "")
@@ -312,10 +313,11 @@ namespace ConsoleApplication1
 			}
 			}
 			metadato.Descrizione = new string[lunNomeStr];
-			for (int i = 0 ; i<lunNomeStr ; i++){
+			riempiti = 0;
+			for (int i = 0 ; i<5 ; i++){
 			if (ReplaceString("Descrizione=", stringhe[i+57] as string) != "")
 			{
-				metadato.Descrizione[i] = ReplaceString("Descrizione=", stringhe[i+57] as string);
+				metadato.Descrizione[riempiti++] = ReplaceString("Descrizione=", stringhe[i+57] as string);
 			}
 			}
 

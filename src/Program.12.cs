@@ -313,15 +313,23 @@ namespace ConsoleApplication1
 
                 // Only codEsito "0000" saves the returned PDF. FileMode.Create overwrites a
                 // FilePdf.pdf left by an earlier run, while other outcomes leave such a file
-                // untouched. The FilePdf line is added to the output before the file is written.
+                // untouched. The FilePdf line is added only once the file is written: a PDF that
+                // cannot be written (still open from an earlier run) leaves it out, and the
+                // receipt of the accepted transmission is written all the same.
                 if (trasmissione_pianiTerapeutici_AIFA_response.codEsito == "0000")
                 {
-                    strOutput += "FilePdf=" + GPathFile + "\\" + "FilePdf.pdf" + "\r\n";
-                    using (var writer =
-                        new BinaryWriter(File.Open(GPathFile + "\\" + "FilePdf.pdf", FileMode.Create)))
+                    try
                     {
-                        writer.Write(trasmissione_pianiTerapeutici_AIFA_response.pdf);
-                        writer.Close();
+                        using (var writer =
+                            new BinaryWriter(File.Open(GPathFile + "\\" + "FilePdf.pdf", FileMode.Create)))
+                        {
+                            writer.Write(trasmissione_pianiTerapeutici_AIFA_response.pdf);
+                            writer.Close();
+                        }
+                        strOutput += "FilePdf=" + GPathFile + "\\" + "FilePdf.pdf" + "\r\n";
+                    }
+                    catch (IOException)
+                    {
                     }
                 }
 

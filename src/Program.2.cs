@@ -264,16 +264,24 @@ namespace ConsoleApplication1
                 {
                     // Written only when flagPromemoria is exactly "0" and the PDF is not null.
                     // FileMode.Create truncates any earlier Promemoria.pdf, while a reply without
-                    // a PDF leaves an older file in place.
-                    using (var binFile = new BinaryWriter(File.Open(GPathFile + "\\Promemoria.pdf", FileMode.Create)))
+                    // a PDF leaves an older file in place. A Promemoria.pdf that cannot be written
+                    // (still open from an earlier run) leaves the section out, and the reply is
+                    // written all the same.
+                    try
                     {
-                        binFile.Write(object_out.pdfPromemoria);
-                        binFile.Close();
-                        // The PROMEMORIA section is appended only after the bytes are written, so
-                        // its path always refers to a file this call produced.
-                        StrResult += "[PROMEMORIA]\r\n";
-                        StrResult += "FlagPromemoria=" + object_out.flagPromemoria + "\r\n";
-                        StrResult += "PromemoriaPdf=" + GPathFile + "\\" + "Promemoria.pdf" + "\r\n";
+                        using (var binFile = new BinaryWriter(File.Open(GPathFile + "\\Promemoria.pdf", FileMode.Create)))
+                        {
+                            binFile.Write(object_out.pdfPromemoria);
+                            binFile.Close();
+                            // The PROMEMORIA section is appended only after the bytes are written, so
+                            // its path always refers to a file this call produced.
+                            StrResult += "[PROMEMORIA]\r\n";
+                            StrResult += "FlagPromemoria=" + object_out.flagPromemoria + "\r\n";
+                            StrResult += "PromemoriaPdf=" + GPathFile + "\\" + "Promemoria.pdf" + "\r\n";
+                        }
+                    }
+                    catch (IOException)
+                    {
                     }
                 }
 

@@ -660,15 +660,18 @@ namespace ConsoleApplication1
                 String huReturn = "[" + GTipoWS.ToString() + "]\r\n";
                 huReturn += "CodEsitoVisualizzazione=" + Risposta.codEsitoVisualizzazione + "\r\n";
                 // The archive path is reported before the archive is written. FileMode.Create
-                // overwrites the previous FileCsv.zip on every run.
-                huReturn += "FileCSV=" + GPathFile + "\\FileCsv.zip\r\n";
-                using (BinaryWriter binWriter = new BinaryWriter(File.Open(GPathFile + "\\FileCsv.zip", FileMode.Create)))
+                // overwrites the previous FileCsv.zip on every run. A reply without an archive
+                // (an error outcome) writes neither the path nor the file.
+                if (Risposta.fileCSV != null)
                 {
-                    // Write(byte[]) stores the raw bytes with no length prefix, so the file holds
-                    // exactly what the service returned. A null fileCSV throws
-                    // ArgumentNullException, which none of the catches in this method handle.
-                    binWriter.Write(Risposta.fileCSV);
-                    binWriter.Close();
+                    huReturn += "FileCSV=" + GPathFile + "\\FileCsv.zip\r\n";
+                    using (BinaryWriter binWriter = new BinaryWriter(File.Open(GPathFile + "\\FileCsv.zip", FileMode.Create)))
+                    {
+                        // Write(byte[]) stores the raw bytes with no length prefix, so the file holds
+                        // exactly what the service returned.
+                        binWriter.Write(Risposta.fileCSV);
+                        binWriter.Close();
+                    }
                 }
 
                 if (Risposta.ElencoErroriRicette != null)

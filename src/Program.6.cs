@@ -246,14 +246,21 @@ namespace ConsoleApplication1
                     if(Ricevuta.pdfPromemoria != null)
                     {
                         // FileMode.Create overwrites any Promemoria.pdf left in the folder by an
-                        // earlier call.
-                        using (BinaryWriter writer = new BinaryWriter(File.Open(GPathFile + "\\Promemoria.pdf", FileMode.Create)))
+                        // earlier call. One that cannot be written (still open) leaves the
+                        // PROMEMORIA section out, and the receipt is written all the same.
+                        try
                         {
-                            writer.Write(Ricevuta.pdfPromemoria);
-                            writer.Close();
-                            Outputstring = Outputstring + "[PROMEMORIA]\r\n";
-                            Outputstring = Outputstring + "FlagPromemoria=" + Ricevuta.flagPromemoria + "\r\n";
-                            Outputstring = Outputstring + "PromemoriaPdf=" + GPathFile + "\\Promemoria.pdf" + "\r\n";
+                            using (BinaryWriter writer = new BinaryWriter(File.Open(GPathFile + "\\Promemoria.pdf", FileMode.Create)))
+                            {
+                                writer.Write(Ricevuta.pdfPromemoria);
+                                writer.Close();
+                                Outputstring = Outputstring + "[PROMEMORIA]\r\n";
+                                Outputstring = Outputstring + "FlagPromemoria=" + Ricevuta.flagPromemoria + "\r\n";
+                                Outputstring = Outputstring + "PromemoriaPdf=" + GPathFile + "\\Promemoria.pdf" + "\r\n";
+                            }
+                        }
+                        catch (IOException)
+                        {
                         }
                     }
                 }

@@ -10,6 +10,7 @@ using WsLib.wsFSEComunicazioneConsensi;
 using WsLib.wsFSEComunicazioneInformativa;
 using WsLib.wsFSERecuperoInformativa;
 using System.Net;
+using System.Net.Security;
 using Microsoft.Win32;
 using System.Runtime.Remoting.Messaging;
 
@@ -19,11 +20,11 @@ namespace ConsoleApplication1
     {
         static void FSEComunicazioneConsensi()
         {
-            // Per l'esposizione di WS con certificati autofirmati
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            // Solo TLS 1.1 e 1.2, e solo certificati del server senza errori
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             ServicePointManager.ServerCertificateValidationCallback = (a, b, c, d) =>
             {
-                return (true);
+                return (d == SslPolicyErrors.None);
             };
 
             ArrayList InputFile = new ArrayList();
@@ -165,11 +166,11 @@ namespace ConsoleApplication1
         }
         static void FSEComunicazioneInformativa()
         {
-            // Per l'esposizione di WS con certificati autofirmati
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            // Solo TLS 1.1 e 1.2, e solo certificati del server senza errori
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             ServicePointManager.ServerCertificateValidationCallback = (a, b, c, d) =>
             {
-                return (true);
+                return (d == SslPolicyErrors.None);
             };
 
             string FileAppo;
@@ -341,11 +342,11 @@ namespace ConsoleApplication1
 
         static void FSERecuperoInformativa()
         {
-            // Per l'esposizione di WS con certificati autofirmati
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+            // Solo TLS 1.1 e 1.2, e solo certificati del server senza errori
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
             ServicePointManager.ServerCertificateValidationCallback = (a, b, c, d) =>
             {
-                return (true);
+                return (d == SslPolicyErrors.None);
             };
 
             ArrayList InputFile = new ArrayList();

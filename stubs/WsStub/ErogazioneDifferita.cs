@@ -113,7 +113,7 @@ namespace WsStub
     {
         public Rep.ReportErogatoMensileRicevuta reportErogatoMensile(Rep.ReportErogatoMensileRichiesta richiesta)
         {
-            Rep.ReportErogatoMensileRicevuta risposta = new Rep.ReportErogatoMensileRicevuta { fileCSV = new byte[0] };
+            Rep.ReportErogatoMensileRicevuta risposta = new Rep.ReportErogatoMensileRicevuta();
             string annoMese = new string((richiesta.annoMese ?? "").Where(char.IsDigit).ToArray());
             if (annoMese.Length != 6)
             {

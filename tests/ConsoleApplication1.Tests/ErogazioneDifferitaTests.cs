@@ -58,6 +58,9 @@ namespace ConsoleApplication1.Tests
                 Assert.Contains(";VRDLGI75B02F205Z;", csv);
                 Assert.Contains(";CodProdPrestErog2;DescrProdPrestErog2;QuantitaErogata2;Prezzo2;inviato\r\n", csv);
             }
+            string errata = Esecuzione.Cartella();
+            Assert.StartsWith("[8]\r\nCodEsitoVisualizzazione=9999\r\n[ERRORI0]\r\nCodEsito=5060\r\n", Esecuzione.EseguiIn(errata, 8, new List<string>(Struttura) { "AnnoMese=2026-1" }.ToArray()));
+            Assert.False(File.Exists(Path.Combine(errata, "FileCsv.zip")));
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Security;
 using Xunit;
 
 namespace ConsoleApplication1.Tests
@@ -36,6 +38,8 @@ namespace ConsoleApplication1.Tests
         public void FSEComunicazioneConsensi_li_tiene_e_FSEStatoConsensi_li_riporta()
         {
             Assert.StartsWith("[41]\r\nEsito=0000\r\nRegioneAssistenza=080\r\n", Esecuzione.Esegui(41, Consensi(ServerOspitato.SerialeCNS, "BNCLRA85C41F205P")));
+            Assert.False(ServicePointManager.ServerCertificateValidationCallback(null, null, null, SslPolicyErrors.RemoteCertificateChainErrors));
+            Assert.Equal(SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12, ServicePointManager.SecurityProtocol);
             string uscita = Esecuzione.Esegui(47, Stato("BNCLRA85C41F205P"));
             Assert.StartsWith("[47]\r\nEsito=0000\r\nIdentificativoAssistitoConsenso=BNCLRA85C41F205P\r\nIdentificativoInformativaConsensi=INF-1\r\n", uscita);
             Assert.Contains("[LISTACONSENSI0]\r\nCodiceConsenso=C1\r\nValoreConsenso=true\r\nData=2026-12-01 10:30:00\r\nNote=alimentazione\r\n", uscita);

@@ -102,7 +102,7 @@ namespace ConsoleApplication1.Tests
             File.WriteAllText(Path.Combine(cartella, "referto.xml"), "<ClinicalDocument/>");
             Dictionary<string, string> altri = new Dictionary<string, string> {
                 { "34", "Dott.ssa Cardiologia Pediatrica Interventistica" },
-                { "46", "R1" }, { "47", "R2" }, { "57", "D1" },
+                { "46", "R1" }, { "47", "R2" }, { "49", "R4" }, { "57", "D1" }, { "59", "D3" },
                 { "62", "K1" }, { "63", "V1" }, { "66", "K3" }, { "67", "V3" } };
             string uscita = Esecuzione.EseguiIn(cartella, 43, Metadati("LNGSRA77H41L736Y", "referto.xml", altri));
             WsStub.DocumentoFSE documento = WsStub.Fascicolo.Documenti[Documento(uscita)];
@@ -112,8 +112,8 @@ namespace ConsoleApplication1.Tests
             Assert.Equal("K3", opzioni[0].chiave);
             Assert.Equal("V3", opzioni[0].valore);
             Assert.Equal("Cardiologia Pediatri", metadato.SpecialitaAutore);
-            Assert.Equal(new[] { "R1", "R2" }, metadato.RiferimentoDocPrescr);
-            Assert.Equal(new[] { "D1" }, metadato.Descrizione);
+            Assert.Equal(new[] { "R1", "R2", "R4" }, metadato.RiferimentoDocPrescr);
+            Assert.Equal(new[] { "D1", "D3" }, metadato.Descrizione);
             Assert.Equal("LNGSRA77H41L736Y", metadato.IdentificativoAssistito);
         }
 

@@ -60,6 +60,10 @@ namespace ConsoleApplication1.Tests
             Assert.Contains("CodEsito=0000\r\n", uscita);
             Assert.Contains("Stato=ANNULLATO\r\n", Esecuzione.Esegui(63, Elenco("NOTA97")));
             Assert.Contains("[ERRORI0]\r\nCodEsito=6010\r\n", Esecuzione.Esegui(62, Annulla(protocollo)));
+
+            using (File.Open(Path.Combine(cartella, "FilePdf.pdf"), FileMode.Open, FileAccess.Read, FileShare.None)) uscita = Trasmetti(cartella, "NOTA98");
+            Assert.Contains("CodEsito=0000\r\n", uscita);
+            Assert.DoesNotContain("FilePdf=", uscita);
         }
 
         [Fact]
