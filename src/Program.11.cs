@@ -147,13 +147,19 @@ namespace ConsoleApplication1
                     else
                         look = ".Xml";
 
-                    text = text + "FileReferto=" + GPathFile + "\\RefertoFSE" + look + "\r\n";
-
                     // FileMode.Create truncates an existing file, so each successful call replaces
-                    // the RefertoFSE file with the same extension.
-                    BinaryWriter writer = new BinaryWriter(File.Open(GPathFile + "\\RefertoFSE" + look, FileMode.Create));
-                    writer.Write(docRicevuta.Documento);
-                    writer.Close();
+                    // the RefertoFSE file with the same extension. One that cannot be written (still
+                    // open) leaves the FileReferto line out.
+                    try
+                    {
+                        BinaryWriter writer = new BinaryWriter(File.Open(GPathFile + "\\RefertoFSE" + look, FileMode.Create));
+                        writer.Write(docRicevuta.Documento);
+                        writer.Close();
+                        text = text + "FileReferto=" + GPathFile + "\\RefertoFSE" + look + "\r\n";
+                    }
+                    catch (IOException)
+                    {
+                    }
 
                     if (docRicevuta.ElencoCFAssistito != null)
                     {
@@ -616,11 +622,17 @@ namespace ConsoleApplication1
                 // name and replaced on every successful call.
                 if (docRicevuta.codEsito == "0000")
                 {
-                    text = text + "FileDocumentoZip=" + GPathFile + "\\FileDocumento.zip" + "\r\n";
-
-                    BinaryWriter writer = new BinaryWriter(File.Open(GPathFile + "\\FileDocumento.zip", FileMode.Create));
-                    writer.Write(docRicevuta.documento);
-                    writer.Close();
+                    // A FileDocumento.zip that cannot be written (still open) leaves its line out.
+                    try
+                    {
+                        BinaryWriter writer = new BinaryWriter(File.Open(GPathFile + "\\FileDocumento.zip", FileMode.Create));
+                        writer.Write(docRicevuta.documento);
+                        writer.Close();
+                        text = text + "FileDocumentoZip=" + GPathFile + "\\FileDocumento.zip" + "\r\n";
+                    }
+                    catch (IOException)
+                    {
+                    }
                 }
                 // This sits outside the codEsito check, so errors and communications are written
                 // for any outcome.

@@ -91,13 +91,20 @@ namespace ConsoleApplication1
                 // to the error listing.
                 if (itOut.esitoChiamata == "0")
                 {
-                    stringaOutput = stringaOutput + "FileCsv=" + GPathFile + "\\FileCsv.zip" + "\r\n";
                     // FileMode.Create truncates any FileCsv.zip already in GPathFile, so each
-                    // successful run replaces the previous file.
-                    using (BinaryWriter s2 = new BinaryWriter(File.Open(GPathFile + "\\" + "FileCsv.zip", FileMode.Create)))
+                    // successful run replaces the previous file. One that cannot be written
+                    // (still open) leaves the FileCsv line out.
+                    try
                     {
-                        s2.Write(itOut.esitiPositivi.dettagliEsito.csv);
-                        s2.Close();
+                        using (BinaryWriter s2 = new BinaryWriter(File.Open(GPathFile + "\\" + "FileCsv.zip", FileMode.Create)))
+                        {
+                            s2.Write(itOut.esitiPositivi.dettagliEsito.csv);
+                            s2.Close();
+                        }
+                        stringaOutput = stringaOutput + "FileCsv=" + GPathFile + "\\FileCsv.zip" + "\r\n";
+                    }
+                    catch (IOException)
+                    {
                     }
                 }
                 else
@@ -240,11 +247,18 @@ namespace ConsoleApplication1
 
                 if (itOut.esitoChiamata == "0")
                 {
-                    stringaOutput = stringaOutput + "FilePdf=" + GPathFile + "\\FilePdf.pdf" + "\r\n";
-                    using (BinaryWriter s2 = new BinaryWriter(File.Open(GPathFile + "\\" + "FilePdf.pdf", FileMode.Create)))
+                    // A FilePdf.pdf that cannot be written (still open) leaves the FilePdf line out.
+                    try
                     {
-                        s2.Write(itOut.esitiPositivi.dettagliEsito.pdf);
-                        s2.Close();
+                        using (BinaryWriter s2 = new BinaryWriter(File.Open(GPathFile + "\\" + "FilePdf.pdf", FileMode.Create)))
+                        {
+                            s2.Write(itOut.esitiPositivi.dettagliEsito.pdf);
+                            s2.Close();
+                        }
+                        stringaOutput = stringaOutput + "FilePdf=" + GPathFile + "\\FilePdf.pdf" + "\r\n";
+                    }
+                    catch (IOException)
+                    {
                     }
                 }
                 else
@@ -397,14 +411,22 @@ namespace ConsoleApplication1
                 // DettaglioErrori730 and RicevutaPdf730.
                 stringaOutput = stringaOutput + "CodEsitoChiamata=" + itOut.esitoChiamata + "\r\n";
                 // The zip path is always listed, but the file is written only when fileCSV is
-                // non-null. The outcome code is not checked here.
+                // non-null. The outcome code is not checked here. A FileCsv.zip that cannot be
+                // written (still open) loses its line, and the reply is written all the same.
                 stringaOutput = stringaOutput + "FileCSV=" + GPathFile + "\\FileCsv.zip" + "\r\n";
                 if (itOut.fileCSV != null)
                 {
-                    using (BinaryWriter s2 = new BinaryWriter(File.Open(GPathFile + "\\" + "FileCsv.zip", FileMode.Create)))
+                    try
                     {
-                        s2.Write(itOut.fileCSV);
-                        s2.Close();
+                        using (BinaryWriter s2 = new BinaryWriter(File.Open(GPathFile + "\\" + "FileCsv.zip", FileMode.Create)))
+                        {
+                            s2.Write(itOut.fileCSV);
+                            s2.Close();
+                        }
+                    }
+                    catch (IOException)
+                    {
+                        stringaOutput = stringaOutput.Replace("FileCSV=" + GPathFile + "\\FileCsv.zip" + "\r\n", "");
                     }
                 }
 

@@ -409,15 +409,31 @@ namespace ConsoleApplication1
                     OutFile = OutFile + "FileModulisticaPdf=" + GPathFile + "\\ModulisticaFSE.pdf\r\n";
                     if (RecuperoRicevuta.OpzioniResponse != null)
                         OutFile = OutFile + "OpzioniResponse=" + RecuperoRicevuta.OpzioniResponse.ToString() + "\r\n";
-                    using (var stream = new BinaryWriter(File.Open(GPathFile + "\\InformativaFSE.pdf", FileMode.Create)))
+                    // A file that cannot be written (still open) loses its line, and the reply is
+                    // written all the same.
+                    try
                     {
-                        stream.Write(RecuperoRicevuta.Informativa);
-                        stream.Close();
+                        using (var stream = new BinaryWriter(File.Open(GPathFile + "\\InformativaFSE.pdf", FileMode.Create)))
+                        {
+                            stream.Write(RecuperoRicevuta.Informativa);
+                            stream.Close();
+                        }
                     }
-                    using (var stream = new BinaryWriter(File.Open(GPathFile + "\\ModulisticaFSE.pdf", FileMode.Create)))
+                    catch (IOException)
                     {
-                        stream.Write(RecuperoRicevuta.Modulistica);
-                        stream.Close();
+                        OutFile = OutFile.Replace("FileInformativaPdf=" + GPathFile + "\\InformativaFSE.pdf\r\n", "");
+                    }
+                    try
+                    {
+                        using (var stream = new BinaryWriter(File.Open(GPathFile + "\\ModulisticaFSE.pdf", FileMode.Create)))
+                        {
+                            stream.Write(RecuperoRicevuta.Modulistica);
+                            stream.Close();
+                        }
+                    }
+                    catch (IOException)
+                    {
+                        OutFile = OutFile.Replace("FileModulisticaPdf=" + GPathFile + "\\ModulisticaFSE.pdf\r\n", "");
                     }
                 }
                 if (RecuperoRicevuta.ElencoErrori != null)

@@ -50,6 +50,13 @@ namespace ConsoleApplication1.Tests
             return EseguiCome("utente", "password", cartella, codice, righe);
         }
 
+        /// <summary>Come EseguiIn, con un file della cartella lasciato aperto da un'esecuzione precedente.</summary>
+        public static string EseguiConAperto(string file, string cartella, int codice, params string[] righe)
+        {
+            using (File.Open(Path.Combine(cartella, file), FileMode.Open, FileAccess.Read, FileShare.None))
+                return EseguiIn(cartella, codice, righe);
+        }
+
         public static string EseguiCome(string utente, string password, string cartella, int codice, params string[] righe)
         {
             File.WriteAllLines(Path.Combine(cartella, "WsLibInput.ini"), righe);

@@ -67,8 +67,7 @@ namespace ConsoleApplication1.Tests
             Assert.Contains("[DETTAGLIO1]\r\nStatoPresc=3\r\nCodProdPrest=CodProdPrestErog2\r\n", uscita);
             Assert.Contains("[PROMEMORIA]\r\nFlagPromemoria=0\r\nPromemoriaPdf=" + cartella + "\\Promemoria.pdf\r\n", uscita);
             Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(cartella, "Promemoria.pdf")));
-            using (File.Open(Path.Combine(cartella, "Promemoria.pdf"), FileMode.Open, FileAccess.Read, FileShare.None))
-                uscita = Esecuzione.EseguiIn(cartella, 1, Testata("0801A4000000303", "TipoOperazione=1"));
+            uscita = Esecuzione.EseguiConAperto("Promemoria.pdf", cartella, 1, Testata("0801A4000000303", "TipoOperazione=1"));
             Assert.StartsWith("[1]\r\nNre=0801A4000000303\r\n", uscita);
             Assert.DoesNotContain("[PROMEMORIA]", uscita);
         }

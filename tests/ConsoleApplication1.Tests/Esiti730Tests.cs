@@ -23,6 +23,7 @@ namespace ConsoleApplication1.Tests
             string uscita = Esecuzione.EseguiIn(cartella, 22, "PinCode=1234567890", "Protocollo=" + protocollo, "Opzionale1=", "Opzionale2=", "Opzionale3=");
             Assert.StartsWith("[22]\r\nEsitoChiamata=0\r\nFileCsv=" + cartella + "\\FileCsv.zip\r\n", uscita);
             Assert.Equal("Protocollo;Riga;Contenuto;Errore\r\n" + protocollo + ";3;01234567890,2026-11-05,1,A102,ERRATO,FC,1;codice fiscale non valido\r\n", Zip(Path.Combine(cartella, "FileCsv.zip")));
+            Assert.StartsWith("[22]\r\nEsitoChiamata=0\r\n[", Esecuzione.EseguiConAperto("FileCsv.zip", cartella, 22, "PinCode=1234567890", "Protocollo=" + protocollo, "Opzionale1=", "Opzionale2=", "Opzionale3="));
 
             cartella = Esecuzione.Cartella();
             uscita = Esecuzione.EseguiIn(cartella, 22, "PinCode=1234567890", "Protocollo=99", "Opzionale1=", "Opzionale2=", "Opzionale3=");
@@ -41,6 +42,7 @@ namespace ConsoleApplication1.Tests
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains("Ricevuta protocollo " + protocollo + " file spese.csv", pdf);
             Assert.Contains("inviati 23, accolti 22, errori 1", pdf);
+            Assert.StartsWith("[23]\r\nEsitoChiamata=0\r\n[INFO]", Esecuzione.EseguiConAperto("FilePdf.pdf", cartella, 23, "PinCode=1234567890", "Protocollo=" + protocollo, "Opzionale1=", "Opzionale2=", "Opzionale3="));
             Assert.Contains("[ELENCOERRORI0]\r\nCodice=E02\r\n", Esecuzione.Esegui(23, "PinCode=1234567890", "Protocollo=99", "Opzionale1=", "Opzionale2=", "Opzionale3="));
         }
 
@@ -54,6 +56,8 @@ namespace ConsoleApplication1.Tests
             Assert.StartsWith("[24]\r\nCodEsitoChiamata=0\r\nFileCSV=" + cartella + "\\FileCsv.zip\r\n", uscita);
             Assert.Contains(protocollo + ";spese.csv;", Zip(Path.Combine(cartella, "FileCsv.zip")));
             Assert.Contains(";23;22;1\r\n", Zip(Path.Combine(cartella, "FileCsv.zip")));
+            Assert.StartsWith("[24]\r\nCodEsitoChiamata=0\r\n[", Esecuzione.EseguiConAperto("FileCsv.zip", cartella, 24, "PinCode=1234567890", "CodiceAsl=101", "CodiceRegione=080", "CodiceSSA=654321",
+                "CfProprietario=PRPPRP60A01H501A", "AnnoMese=" + DateTime.Now.ToString("yyyyMM"), "TipoEstrazione=1", "Opzionale1=", "Opzionale2=", "Opzionale3="));
         }
 
         [Fact]

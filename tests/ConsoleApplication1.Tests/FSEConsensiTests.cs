@@ -87,6 +87,9 @@ namespace ConsoleApplication1.Tests
             Assert.Contains("FileInformativaPdf=" + ritorno + "\\InformativaFSE.pdf\r\n", uscita);
             Assert.Equal("%PDF-1.4 informativa 090", File.ReadAllText(Path.Combine(ritorno, "InformativaFSE.pdf")));
             Assert.Equal("%PDF-1.4 moduli 090", File.ReadAllText(Path.Combine(ritorno, "ModulisticaFSE.pdf")));
+            uscita = Esecuzione.EseguiConAperto("InformativaFSE.pdf", ritorno, 40, righe.ToArray());
+            Assert.DoesNotContain("FileInformativaPdf=", uscita);
+            Assert.Contains("FileModulisticaPdf=" + ritorno + "\\ModulisticaFSE.pdf\r\n", uscita);
         }
 
         [Fact]

@@ -88,6 +88,9 @@ namespace ConsoleApplication1.Tests
             Assert.StartsWith("[46]\r\nEsito=0000\r\nIdentificativoDocumento=" + documento + "\r\n", uscita);
             Assert.Contains("FileReferto=" + ritorno + "\\RefertoFSE.Pdf\r\n", uscita);
             Assert.Equal(referto, File.ReadAllBytes(Path.Combine(ritorno, "RefertoFSE.Pdf")));
+            uscita = Esecuzione.EseguiConAperto("RefertoFSE.Pdf", ritorno, 46, Recupero("CRSMRC82E10A944K", documento));
+            Assert.StartsWith("[46]\r\nEsito=0000\r\n", uscita);
+            Assert.DoesNotContain("FileReferto=", uscita);
 
             Assert.StartsWith("[45]\r\nEsito=0000\r\n", Esecuzione.Esegui(45, Cancellazione("CRSMRC82E10A944K", documento)));
             Assert.StartsWith("[48]\r\nEsito=1008\r\n", Esecuzione.Esegui(48, Ricerca("CRSMRC82E10A944K")));

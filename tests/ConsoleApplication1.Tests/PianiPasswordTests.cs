@@ -55,6 +55,8 @@ namespace ConsoleApplication1.Tests
             using (ZipArchive zip = ZipFile.OpenRead(Path.Combine(vista, "FileDocumento.zip")))
             using (StreamReader lettore = new StreamReader(zip.Entries[0].Open()))
                 Assert.Equal("<piano argomento=\"NOTA97\"/>", lettore.ReadToEnd());
+            Assert.Contains("CodEsito=0000\r\n[", Esecuzione.EseguiConAperto("FileDocumento.zip", vista, 60, "PinCode=1234567890", "CfMedico=" + Medico, "CodRegione=080", "CodASLAo=101",
+                "CodStruttura=1", "CodSpecializzazione=", "NumProtocollo=" + protocollo, "CfAssistito=", "Chiave=", "Tipo=", "Valore="));
 
             Assert.StartsWith("[62]\r\nProtocolloTransazione=TR", uscita = Esecuzione.Esegui(62, Annulla(protocollo)));
             Assert.Contains("CodEsito=0000\r\n", uscita);

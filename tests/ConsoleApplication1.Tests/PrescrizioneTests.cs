@@ -51,8 +51,7 @@ namespace ConsoleApplication1.Tests
             Assert.Equal("TestoLibero2", prodotto.testoLibero);
             Assert.Equal("NumeroSedute2", prodotto.numsedute);
             Assert.Null(prodotto.codGruppoEquival);
-            using (File.Open(Path.Combine(cartella, "Promemoria.pdf"), FileMode.Open, FileAccess.Read, FileShare.None))
-                uscita = Esecuzione.EseguiIn(cartella, 11, Invio("BNCLRA85C41F205P", "P", 1));
+            uscita = Esecuzione.EseguiConAperto("Promemoria.pdf", cartella, 11, Invio("BNCLRA85C41F205P", "P", 1));
             Assert.Contains("CodEsitoInserimento=0000\r\n", uscita);
             Assert.DoesNotContain("[PROMEMORIA]", uscita);
         }
