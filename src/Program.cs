@@ -59,9 +59,9 @@ namespace ConsoleApplication1
             visualizzaPrescritto.pinCode = ReplaceString("PinCode=", GFileWSInput_Lines[0] as String);
             visualizzaPrescritto.pinCode = visualizzaPrescritto.pinCode.Trim();
 
-            // The PIN is encrypted only when its trimmed length equals WSVisualizzaPrescritto. Any
+            // The PIN is encrypted only when its trimmed length is 10. Any
             // other length is sent exactly as read.
-            if (visualizzaPrescritto.pinCode.Length == WSVisualizzaPrescritto)
+            if (visualizzaPrescritto.pinCode.Length == 10)
             {
                 visualizzaPrescritto.pinCode = CriptaOpenSSL(visualizzaPrescritto.pinCode);
                 // An empty result from CriptaOpenSSL stops the method without writing an output

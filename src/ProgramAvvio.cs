@@ -10,7 +10,7 @@ namespace ConsoleApplication1
 {
     partial class Program
     {
-        // Codici dei servizi: sono anche indici di riga e lunghezze usati dai file Program.N.cs.
+        // Codici dei servizi.
         const int WSVisualizzaErogato = 1;
         const int WSRilascioErogato = 2;
         const int WSInvioErogato = 3;

@@ -25,8 +25,7 @@ namespace ConsoleApplication1
         /// Builds an InvioErogatoDiffRichiesta from the input file, reading one value per line at
         /// fixed indices. It sends the request to the ricettaDifferita service and writes either
         /// the receipt or a [BLOCCO] section to the output file. Indices 0–3 and 5–8 hold header
-        /// fields, 35 holds GalDirChiamAltro and 37 DataSpedizione. Detail blocks start at index
-        /// wsFSEComunicazioneMetadati.
+        /// fields, 35 holds GalDirChiamAltro and 37 DataSpedizione. Detail blocks start at index 44.
         /// </summary>
         private static void InviaErogatoDiff()
         {
@@ -59,7 +58,7 @@ namespace ConsoleApplication1
             }
 
             InvioErogatoDiffRichiesta Richiesta = new InvioErogatoDiffRichiesta();
-            Richiesta.tipoErogazioneSpec = ReplaceString("TipoErogazioneSpec=", ContenuFileInput[WSCambiaPasswordScaduta] as String);
+            Richiesta.tipoErogazioneSpec = ReplaceString("TipoErogazioneSpec=", ContenuFileInput[31] as String);
             // GWSTipoServizio is true exactly when TipoErogazioneSpec is empty, and it chooses
             // which header and detail fields get filled. It is a static field, so anything running
             // later sees the value left by this call.
@@ -68,14 +67,14 @@ namespace ConsoleApplication1
             {
                 // These four fields are set only when TipoErogazioneSpec is non-empty. In the
                 // other case Ticket is the only branch-specific header field.
-                Richiesta.prescrizioneFruita = ReplaceString("PrescrizioneFruita=", ContenuFileInput[WSCambiaPassword] as String);
-                Richiesta.tipoErogazioneSpec = ReplaceString("TipoErogazioneSpec=", ContenuFileInput[WSCambiaPasswordScaduta] as String); ;
-                Richiesta.quotaFissa = ReplaceString("QuotaFissa=", ContenuFileInput[WSRecuperaDomande] as String); ;
-                Richiesta.franchigia = ReplaceString("Franchigia=", ContenuFileInput[WSRipristinaPassword] as String); ;
+                Richiesta.prescrizioneFruita = ReplaceString("PrescrizioneFruita=", ContenuFileInput[30] as String);
+                Richiesta.tipoErogazioneSpec = ReplaceString("TipoErogazioneSpec=", ContenuFileInput[31] as String); ;
+                Richiesta.quotaFissa = ReplaceString("QuotaFissa=", ContenuFileInput[33] as String); ;
+                Richiesta.franchigia = ReplaceString("Franchigia=", ContenuFileInput[34] as String); ;
             }
             else
             {
-                Richiesta.ticket = ReplaceString("Ticket=", ContenuFileInput[WSVerificaGiorniScadenza] as String); ;
+                Richiesta.ticket = ReplaceString("Ticket=", ContenuFileInput[32] as String); ;
             }
 
             // The value is trimmed before the length check, so surrounding spaces do not affect
@@ -122,13 +121,13 @@ namespace ConsoleApplication1
             List<dettaglioPrescrizioneInvioDiffErogatoType> wsdinvioRichiestaDettaglioPrescrizioneInviiDiffErogato = new List<dettaglioPrescrizioneInvioDiffErogatoType>();
 
             // li marks the start of the current detail block, and every detail field is read at li
-            // plus a fixed offset. dispFust5 sits at li + wsFSEComunicazioneMetadati, which is the
+            // plus a fixed offset. dispFust5 sits at li + 43, which is the
             // same index the next iteration starts from.
-            Int32 li = wsFSEComunicazioneMetadati;
-            // The number of detail blocks is (lines read − wsFSEEsitoCaricamentoDocumento) /
-            // wsFSEComunicazioneMetadati, using integer division. A trailing partial block is
+            Int32 li = 43;
+            // The number of detail blocks is (lines read − 44) /
+            // 43, using integer division. A trailing partial block is
             // dropped, and a file no longer than that yields zero details.
-            for (Int32 l = 0; l < (ContenuFileInput.Count - wsFSEEsitoCaricamentoDocumento) / wsFSEComunicazioneMetadati; l++)
+            for (Int32 l = 0; l < (ContenuFileInput.Count - 44) / 43; l++)
             {
                 dettaglioPrescrizioneInvioDiffErogatoType InfoPrescrDiff = new dettaglioPrescrizioneInvioDiffErogatoType();
 
@@ -138,9 +137,9 @@ namespace ConsoleApplication1
                 {
                     InfoPrescrDiff.codBranca = ReplaceString("CodBranca=", ContenuFileInput[li + 18] as String);
                     InfoPrescrDiff.prezzoRimborso = ReplaceString("PrezzoRimborso=", ContenuFileInput[li + 26] as String);
-                    InfoPrescrDiff.codPresidio = ReplaceString("CodPresidio=", ContenuFileInput[li + WSVerificaGiorniScadenza] as String);
-                    InfoPrescrDiff.codReparto = ReplaceString("CodReparto=", ContenuFileInput[li + WSRecuperaDomande] as String);
-                    InfoPrescrDiff.codCatalogoPrescr = ReplaceString("CodCatalogoPrescr=", ContenuFileInput[li + WSRipristinaPassword] as String);
+                    InfoPrescrDiff.codPresidio = ReplaceString("CodPresidio=", ContenuFileInput[li + 32] as String);
+                    InfoPrescrDiff.codReparto = ReplaceString("CodReparto=", ContenuFileInput[li + 33] as String);
+                    InfoPrescrDiff.codCatalogoPrescr = ReplaceString("CodCatalogoPrescr=", ContenuFileInput[li + 34] as String);
                     // Catalogue codes are trimmed, and so are CodProdPrest and CodProdPrestErog.
                     // Other detail values are sent exactly as ReplaceString returns them.
                     InfoPrescrDiff.codCatalogoPrescr = InfoPrescrDiff.codCatalogoPrescr.Trim();
@@ -171,13 +170,13 @@ namespace ConsoleApplication1
                     InfoPrescrDiff.targa = ReplaceString("Targa=", ContenuFileInput[li + 16] as String);
                     InfoPrescrDiff.dichTargaDoppia = ReplaceString("DichTargaDoppia=", ContenuFileInput[li + 17] as String);
                     InfoPrescrDiff.tipoErogazioneFarm = ReplaceString("TipoErogazioneFarm=", ContenuFileInput[li + 19] as String);
-                    InfoPrescrDiff.ticketConfezione = ReplaceString("TicketConfezione=", ContenuFileInput[li + wsEsitoInvioDatiSpesa730] as String);
-                    InfoPrescrDiff.diffGenerico = ReplaceString("DiffGenerico=", ContenuFileInput[li + wsDettaglioErrori730] as String);
+                    InfoPrescrDiff.ticketConfezione = ReplaceString("TicketConfezione=", ContenuFileInput[li + 21] as String);
+                    InfoPrescrDiff.diffGenerico = ReplaceString("DiffGenerico=", ContenuFileInput[li + 22] as String);
                     InfoPrescrDiff.onereProd = ReplaceString("OnereProd=", ContenuFileInput[li + 27] as String);
                     InfoPrescrDiff.scontoSSN = ReplaceString("ScontoSSN=", ContenuFileInput[li + 28] as String);
                     InfoPrescrDiff.extraScontoIndustria = ReplaceString("ExtraScontoIndustria=", ContenuFileInput[li + 29] as String);
-                    InfoPrescrDiff.extraScontoPayback = ReplaceString("ExtraScontoPayback=", ContenuFileInput[li + WSCambiaPassword] as String);
-                    InfoPrescrDiff.extraScontoDL31052010 = ReplaceString("ExtraScontoDL31052010=", ContenuFileInput[li + WSCambiaPasswordScaduta] as String);
+                    InfoPrescrDiff.extraScontoPayback = ReplaceString("ExtraScontoPayback=", ContenuFileInput[li + 30] as String);
+                    InfoPrescrDiff.extraScontoDL31052010 = ReplaceString("ExtraScontoDL31052010=", ContenuFileInput[li + 31] as String);
                 }
                
                 // From here on, fields are filled for every block whatever GWSTipoServizio is.
@@ -186,29 +185,29 @@ namespace ConsoleApplication1
                 InfoPrescrDiff.motivazNote = ReplaceString("MotivazNote=", ContenuFileInput[li + 7] as String);
                 InfoPrescrDiff.notaProd = ReplaceString("NotaProd=", ContenuFileInput[li + 8] as String);
                 InfoPrescrDiff.quantita = ReplaceString("Quantita=", ContenuFileInput[li + 9] as String);
-                InfoPrescrDiff.prescrizione1 = ReplaceString("Prescrizione1=", ContenuFileInput[li + WSVisualizzaPrescritto] as String);
-                InfoPrescrDiff.prescrizione2 = ReplaceString("Prescrizione2=", ContenuFileInput[li + WSInvioPrescritto] as String);
-                InfoPrescrDiff.codProdPrestErog = ReplaceString("CodProdPrestErog=", ContenuFileInput[li + WSAnnullaPrescritto] as String);
+                InfoPrescrDiff.prescrizione1 = ReplaceString("Prescrizione1=", ContenuFileInput[li + 10] as String);
+                InfoPrescrDiff.prescrizione2 = ReplaceString("Prescrizione2=", ContenuFileInput[li + 11] as String);
+                InfoPrescrDiff.codProdPrestErog = ReplaceString("CodProdPrestErog=", ContenuFileInput[li + 12] as String);
                 InfoPrescrDiff.codProdPrestErog = InfoPrescrDiff.codProdPrestErog.Trim();
-                InfoPrescrDiff.descrProdPrestErog = ReplaceString("DescrProdPrestErog=", ContenuFileInput[li + WSInterrogaNREUtilizzati] as String);
+                InfoPrescrDiff.descrProdPrestErog = ReplaceString("DescrProdPrestErog=", ContenuFileInput[li + 13] as String);
                 InfoPrescrDiff.flagErog = ReplaceString("FlagErog=", ContenuFileInput[li + 14] as String);
-                InfoPrescrDiff.prezzo = ReplaceString("Prezzo=", ContenuFileInput[li + wsInvioTelematicoSpeseSanitarie730] as String);
-                InfoPrescrDiff.quantitaErogata = ReplaceString("QuantitaErogata=", ContenuFileInput[li + wsRicevutaPdf730] as String);
-                InfoPrescrDiff.dataIniErog = ReplaceString("DataIniErog=", ContenuFileInput[li + wsReportMensile730] as String);
-                InfoPrescrDiff.dataFineErog = ReplaceString("DataFineErog=", ContenuFileInput[li + wsInterrogazionePuntuale730] as String);
+                InfoPrescrDiff.prezzo = ReplaceString("Prezzo=", ContenuFileInput[li + 20] as String);
+                InfoPrescrDiff.quantitaErogata = ReplaceString("QuantitaErogata=", ContenuFileInput[li + 23] as String);
+                InfoPrescrDiff.dataIniErog = ReplaceString("DataIniErog=", ContenuFileInput[li + 24] as String);
+                InfoPrescrDiff.dataFineErog = ReplaceString("DataFineErog=", ContenuFileInput[li + 25] as String);
 
 
                 InfoPrescrDiff.dispFust1 = ReplaceString("DispFust1=", ContenuFileInput[li + 39] as String);
                 InfoPrescrDiff.dispFust2 = ReplaceString("DispFust2=", ContenuFileInput[li + 40] as String);
-                InfoPrescrDiff.dispFust3 = ReplaceString("DispFust3=", ContenuFileInput[li + wsFSEComunicazioneConsensi] as String);
-                InfoPrescrDiff.dispFust4 = ReplaceString("DispFust4=", ContenuFileInput[li + wsFSEComunicazioneInformativa] as String);
-                InfoPrescrDiff.dispFust5 = ReplaceString("DispFust5=", ContenuFileInput[li + wsFSEComunicazioneMetadati] as String);
+                InfoPrescrDiff.dispFust3 = ReplaceString("DispFust3=", ContenuFileInput[li + 41] as String);
+                InfoPrescrDiff.dispFust4 = ReplaceString("DispFust4=", ContenuFileInput[li + 42] as String);
+                InfoPrescrDiff.dispFust5 = ReplaceString("DispFust5=", ContenuFileInput[li + 43] as String);
                 wsdinvioRichiestaDettaglioPrescrizioneInviiDiffErogato.Add(InfoPrescrDiff);
 
                 // The step must stay equal to the divisor in the loop bound. If one changes
                 // without the other, later blocks are read from the wrong lines or the indexer
                 // throws past the end of the list.
-                li += wsFSEComunicazioneMetadati;
+                li += 43;
             }
 
             // An empty list becomes an empty array, never null.

@@ -51,9 +51,9 @@ namespace ConsoleApplication1
             datiinput.pinCode = ReplaceString("PinCode=", Parametri[0] as String);
             datiinput.pinCode = datiinput.pinCode.Trim();
 
-            // Only a pin code whose trimmed length equals WSVisualizzaPrescritto is passed to
+            // Only a pin code whose trimmed length is 10 is passed to
             // CriptaOpenSSL. Any other length is sent exactly as read.
-            if (datiinput.pinCode.Length == WSVisualizzaPrescritto)
+            if (datiinput.pinCode.Length == 10)
             {
                 datiinput.pinCode = CriptaOpenSSL(datiinput.pinCode);
                 // An empty result from CriptaOpenSSL ends the method before any call is made, so
@@ -214,8 +214,8 @@ namespace ConsoleApplication1
             datiinput.pinCode = datiinput.pinCode.Trim();
 
             // Same rule as the other methods: encryption applies only at length
-            // WSVisualizzaPrescritto, and an empty result returns with no output file.
-            if (datiinput.pinCode.Length == WSVisualizzaPrescritto)
+            // 10, and an empty result returns with no output file.
+            if (datiinput.pinCode.Length == 10)
             {
                 datiinput.pinCode = CriptaOpenSSL(datiinput.pinCode);
                 if (datiinput.pinCode == "")
@@ -355,7 +355,7 @@ namespace ConsoleApplication1
             datiinput.pincode = ReplaceString("PinCode=", Parametri[0].ToString());
             datiinput.pincode = datiinput.pincode.Trim();
 
-            if (datiinput.pincode.Length == WSVisualizzaPrescritto)
+            if (datiinput.pincode.Length == 10)
             {                    
                 datiinput.pincode = CriptaOpenSSL(datiinput.pincode);
                 if (datiinput.pincode == "")
@@ -522,7 +522,7 @@ namespace ConsoleApplication1
             datiinput.pincode = ReplaceString("PinCode=", Parametri[0].ToString());
             datiinput.pincode = datiinput.pincode.Trim();
 
-            if (datiinput.pincode.Length == WSVisualizzaPrescritto)
+            if (datiinput.pincode.Length == 10)
             {                    
                 datiinput.pincode = CriptaOpenSSL(datiinput.pincode);
                 if (datiinput.pincode == "")

@@ -48,7 +48,7 @@ namespace ConsoleApplication1
             ConsensiRichiesta.IdentificativoUtente = ReplaceString("IdentificativoUtente=", InputFile[2] as string);
             ConsensiRichiesta.pinCode = ReplaceString("PinCode=", InputFile[3] as string);
             ConsensiRichiesta.pinCode = ConsensiRichiesta.pinCode.Trim();
-            if (ConsensiRichiesta.pinCode.Length == WSVisualizzaPrescritto)
+            if (ConsensiRichiesta.pinCode.Length == 10)
             {
                 ConsensiRichiesta.pinCode = CriptaOpenSSL(ConsensiRichiesta.pinCode);
                 if (ConsensiRichiesta.pinCode == "")
@@ -60,12 +60,12 @@ namespace ConsoleApplication1
             ConsensiRichiesta.RuoloUtente = ReplaceString("RuoloUtente=", InputFile[7] as string);
             ConsensiRichiesta.ContestoOperativo = ReplaceString("ContestoOperativo=", InputFile[8] as string);
             ConsensiRichiesta.IdentificativoAssistitoGenitoreTutore = ReplaceString("IdentificativoAssistitoGenitoreTutore=", InputFile[9] as string);
-            ConsensiRichiesta.PresaInCarico = ReplaceString("PresaInCarico=", InputFile[WSVisualizzaPrescritto] as string);
-            ConsensiRichiesta.TipoAttivita = ReplaceString("TipoAttivita=", InputFile[WSInvioPrescritto] as string);
-            if (ReplaceString("IdentificativoAssistitoConsenso=", InputFile[WSAnnullaPrescritto] as string) != "")
-                ConsensiRichiesta.IdentificativoAssistitoConsenso = ReplaceString("IdentificativoAssistitoConsenso=", InputFile[WSAnnullaPrescritto] as string);
-            if (ReplaceString("IdentificativoAssistitoGenitoreTutore=", InputFile[WSInterrogaNREUtilizzati] as string) != "")
-                ConsensiRichiesta.IdentificativoAssistitoGenitoreTutore = ReplaceString("IdentificativoAssistitoGenitoreTutore=", InputFile[WSInterrogaNREUtilizzati] as string);
+            ConsensiRichiesta.PresaInCarico = ReplaceString("PresaInCarico=", InputFile[10] as string);
+            ConsensiRichiesta.TipoAttivita = ReplaceString("TipoAttivita=", InputFile[11] as string);
+            if (ReplaceString("IdentificativoAssistitoConsenso=", InputFile[12] as string) != "")
+                ConsensiRichiesta.IdentificativoAssistitoConsenso = ReplaceString("IdentificativoAssistitoConsenso=", InputFile[12] as string);
+            if (ReplaceString("IdentificativoAssistitoGenitoreTutore=", InputFile[13] as string) != "")
+                ConsensiRichiesta.IdentificativoAssistitoGenitoreTutore = ReplaceString("IdentificativoAssistitoGenitoreTutore=", InputFile[13] as string);
             if (ReplaceString("IdentificativoGenitoreConsenso=", InputFile[14] as string) != "")
                 ConsensiRichiesta.IdentificativoGenitoreConsenso = ReplaceString("IdentificativoGenitoreConsenso=", InputFile[14] as string);
             if (ReplaceString("IdentificativoInformativa=", InputFile[15] as string) != "")
@@ -79,13 +79,13 @@ namespace ConsoleApplication1
             Consenso1.Data = ReplaceString("Data1=", InputFile[18] as string);
             Consenso1.Note = ReplaceString("Note1=", InputFile[19] as string);
             ListaConsensi[0] = Consenso1;
-            Consenso2.CodiceConsenso = ReplaceString("CodiceConsenso2=", InputFile[wsInvioTelematicoSpeseSanitarie730] as string);
-            Consenso2.ValoreConsenso = ReplaceString("ValoreConsenso2=", InputFile[wsEsitoInvioDatiSpesa730] as string);
-            Consenso2.Data = ReplaceString("Data2=", InputFile[wsDettaglioErrori730] as string);
-            Consenso2.Note = ReplaceString("Note2=", InputFile[wsRicevutaPdf730] as string);
+            Consenso2.CodiceConsenso = ReplaceString("CodiceConsenso2=", InputFile[20] as string);
+            Consenso2.ValoreConsenso = ReplaceString("ValoreConsenso2=", InputFile[21] as string);
+            Consenso2.Data = ReplaceString("Data2=", InputFile[22] as string);
+            Consenso2.Note = ReplaceString("Note2=", InputFile[23] as string);
             ListaConsensi[1] = Consenso2;
-            Consenso3.CodiceConsenso = ReplaceString("CodiceConsenso3=", InputFile[wsReportMensile730] as string);
-            Consenso3.ValoreConsenso = ReplaceString("ValoreConsenso3=", InputFile[wsInterrogazionePuntuale730] as string);
+            Consenso3.CodiceConsenso = ReplaceString("CodiceConsenso3=", InputFile[24] as string);
+            Consenso3.ValoreConsenso = ReplaceString("ValoreConsenso3=", InputFile[25] as string);
             Consenso3.Data = ReplaceString("Data3=", InputFile[26] as string);
             Consenso3.Note = ReplaceString("Note3=", InputFile[27] as string);
             ListaConsensi[2] = Consenso3;
@@ -195,7 +195,7 @@ namespace ConsoleApplication1
             InformativaRichiesta.IdentificativoUtente = ReplaceString("IdentificativoUtente=", InputFile[2] as string);
             InformativaRichiesta.pinCode = ReplaceString("PinCode=", InputFile[3] as string);
             InformativaRichiesta.pinCode = InformativaRichiesta.pinCode.Trim();
-            if (InformativaRichiesta.pinCode.Length == WSVisualizzaPrescritto)
+            if (InformativaRichiesta.pinCode.Length == 10)
             {
                 InformativaRichiesta.pinCode = CriptaOpenSSL(InformativaRichiesta.pinCode);
                 if (InformativaRichiesta.pinCode == "")
@@ -206,8 +206,8 @@ namespace ConsoleApplication1
             InformativaRichiesta.StrutturaUtente = ReplaceString("StrutturaUtente=", InputFile[6] as string);
             InformativaRichiesta.RuoloUtente = ReplaceString("RuoloUtente=", InputFile[7] as string);
             InformativaRichiesta.TipoAttivita = ReplaceString("TipoAttivita=", InputFile[8] as string);
-            InformativaRichiesta.TipoMimeInformativa = ReplaceString("TipoMimeInformativa=", InputFile[WSVisualizzaPrescritto] as string);
-            InformativaRichiesta.TipoMimeModulistica = ReplaceString("TipoMimeModulistica=", InputFile[WSAnnullaPrescritto] as string);
+            InformativaRichiesta.TipoMimeInformativa = ReplaceString("TipoMimeInformativa=", InputFile[10] as string);
+            InformativaRichiesta.TipoMimeModulistica = ReplaceString("TipoMimeModulistica=", InputFile[12] as string);
 
             FileAppo = ReplaceString("Informativa=", InputFile[9] as string);
             if (FileAppo.IndexOf("\\") == -1)
@@ -237,9 +237,9 @@ namespace ConsoleApplication1
                 return;
             }
 
-            FileAppo = ReplaceString("Modulistica=", InputFile[WSInvioPrescritto] as string);
+            FileAppo = ReplaceString("Modulistica=", InputFile[11] as string);
             if (FileAppo.IndexOf("\\") == -1)
-                FileAppo = GPathFile + "\\" + ReplaceString("Modulistica=", InputFile[WSInvioPrescritto] as string);
+                FileAppo = GPathFile + "\\" + ReplaceString("Modulistica=", InputFile[11] as string);
             if (File.Exists(FileAppo) == false)
             {
                 string OutFile = "[BLOCCO]\r\n";
@@ -370,7 +370,7 @@ namespace ConsoleApplication1
             RecuperoRichiesta.IdentificativoUtente = ReplaceString("IdentificativoUtente=", InputFile[2] as string);
             RecuperoRichiesta.pinCode = ReplaceString("PinCode=", InputFile[3] as string);
             RecuperoRichiesta.pinCode = RecuperoRichiesta.pinCode.Trim();
-            if (RecuperoRichiesta.pinCode.Length == WSVisualizzaPrescritto)
+            if (RecuperoRichiesta.pinCode.Length == 10)
             {
                 RecuperoRichiesta.pinCode = CriptaOpenSSL(RecuperoRichiesta.pinCode);
                 if ((RecuperoRichiesta.pinCode == ""))

@@ -242,31 +242,31 @@ namespace ConsoleApplication1
 			{
 				metadato.TipoAttivitaClinica = ReplaceString("TipoAttivitaClinica=", stringhe[40] as string);
 			}
-			if (ReplaceString("LinguaDocumento=", stringhe[wsFSEComunicazioneConsensi] as string) != "")
+			if (ReplaceString("LinguaDocumento=", stringhe[41] as string) != "")
 			{
-				metadato.LinguaDocumento = ReplaceString("LinguaDocumento=", stringhe[wsFSEComunicazioneConsensi] as string);
+				metadato.LinguaDocumento = ReplaceString("LinguaDocumento=", stringhe[41] as string);
 			}
 
-			if (ReplaceString("DataInizioPrestazione=", stringhe[wsFSEComunicazioneInformativa] as string) != "")
+			if (ReplaceString("DataInizioPrestazione=", stringhe[42] as string) != "")
 			{
-				metadato.DataInizioPrestazione = ReplaceString("DataInizioPrestazione=", stringhe[wsFSEComunicazioneInformativa] as string);
+				metadato.DataInizioPrestazione = ReplaceString("DataInizioPrestazione=", stringhe[42] as string);
 			}
-			if (ReplaceString("DataFinePrestazione=", stringhe[wsFSEComunicazioneMetadati] as string) != "")
+			if (ReplaceString("DataFinePrestazione=", stringhe[43] as string) != "")
 			{
-				metadato.DataFinePrestazione = ReplaceString("DataFinePrestazione=", stringhe[wsFSEComunicazioneMetadati] as string);
+				metadato.DataFinePrestazione = ReplaceString("DataFinePrestazione=", stringhe[43] as string);
 			}
-			if (ReplaceString("RappresentanteLegale=", stringhe[wsFSEEsitoCaricamentoDocumento] as string) != "")
+			if (ReplaceString("RappresentanteLegale=", stringhe[44] as string) != "")
 			{
-				metadato.RappresentanteLegale = ReplaceString("RappresentanteLegale=", stringhe[wsFSEEsitoCaricamentoDocumento] as string);
+				metadato.RappresentanteLegale = ReplaceString("RappresentanteLegale=", stringhe[44] as string);
 			}
-			if (ReplaceString("StatoDocumento=", stringhe[wsFSECancellazioneMetadati] as string) != "")
+			if (ReplaceString("StatoDocumento=", stringhe[45] as string) != "")
 			{
-				metadato.StatoDocumento = ReplaceString("StatoDocumento=", stringhe[wsFSECancellazioneMetadati] as string);
+				metadato.StatoDocumento = ReplaceString("StatoDocumento=", stringhe[45] as string);
 			}
 			// First pass: count how many of the five RiferimentoDocPrescr lines hold a value. That
 			// count sets the array length, so three filled lines give an array of three.
 			for (int i = 0 ; i<5 ; i++){
-			if (ReplaceString("RiferimentoDocPrescr=", stringhe[i+wsFSERecuperoDocumento] as string) != "")
+			if (ReplaceString("RiferimentoDocPrescr=", stringhe[i+46] as string) != "")
 			{
 				lunMoltStr = lunMoltStr + 1;
 			}
@@ -276,9 +276,9 @@ namespace ConsoleApplication1
 			// other into the array.
 			int riempiti = 0;
 			for (int i = 0 ; i<5 ; i++){
-			if (ReplaceString("RiferimentoDocPrescr=", stringhe[i+wsFSERecuperoDocumento] as string) != "")
+			if (ReplaceString("RiferimentoDocPrescr=", stringhe[i+46] as string) != "")
 			{
-				metadato.RiferimentoDocPrescr[riempiti++] = ReplaceString("RiferimentoDocPrescr=", stringhe[i+wsFSERecuperoDocumento] as string);
+				metadato.RiferimentoDocPrescr[riempiti++] = ReplaceString("RiferimentoDocPrescr=", stringhe[i+46] as string);
 			}
 			}
 			if (ReplaceString("ConservazioneSost=", stringhe[51] as string) != "")
@@ -328,16 +328,16 @@ namespace ConsoleApplication1
 			// Each block with a key builds a new single-entry OpzioniRequest array. Only the last
 			// filled key/value pair in file order is sent, and a value is taken only when its key
 			// line is filled.
-			if (ReplaceString("OpzioniRequest_Chiave=", stringhe[wsAnnullamentoPianoTerapeuticoAifa] as string) != "")
+			if (ReplaceString("OpzioniRequest_Chiave=", stringhe[62] as string) != "")
 			      {
 			         comunicazioneMetadatiRichiesta.OpzioniRequest = new opzioniType[1] { new opzioniType { chiave=null, valore=null } };
-				if (ReplaceString("OpzioniRequest_Chiave=", stringhe[wsAnnullamentoPianoTerapeuticoAifa] as string) != "")
+				if (ReplaceString("OpzioniRequest_Chiave=", stringhe[62] as string) != "")
 				{
-					comunicazioneMetadatiRichiesta.OpzioniRequest[0].chiave = ReplaceString("OpzioniRequest_Chiave=", stringhe[wsAnnullamentoPianoTerapeuticoAifa] as string);
+					comunicazioneMetadatiRichiesta.OpzioniRequest[0].chiave = ReplaceString("OpzioniRequest_Chiave=", stringhe[62] as string);
 				}
-				if (ReplaceString("OpzioniRequest_Valore=", stringhe[wsElencoProtocolliPianiTerapeutici] as string) != "")
+				if (ReplaceString("OpzioniRequest_Valore=", stringhe[63] as string) != "")
 				{
-					comunicazioneMetadatiRichiesta.OpzioniRequest[0].valore = ReplaceString("OpzioniRequest_Valore=", stringhe[wsElencoProtocolliPianiTerapeutici] as string);
+					comunicazioneMetadatiRichiesta.OpzioniRequest[0].valore = ReplaceString("OpzioniRequest_Valore=", stringhe[63] as string);
 				}
 			      }
 			      if (ReplaceString("OpzioniRequest_Chiave=", stringhe[64] as string) != "")
@@ -378,12 +378,12 @@ namespace ConsoleApplication1
 			      }
 
 			// Carica il documento di cui fare l'invio
-			strStato = ReplaceString("NomeFileXML=", stringhe[wsCheckToken] as string);
+			strStato = ReplaceString("NomeFileXML=", stringhe[70] as string);
 			// A name with no backslash is treated as relative to GPathFile. A name containing one
 			// is used as given.
 			if (strStato.IndexOf("\\") == -1)
 			{
-				strStato = GPathFile + "\\" + ReplaceString("NomeFileXML=", stringhe[wsCheckToken] as string);
+				strStato = GPathFile + "\\" + ReplaceString("NomeFileXML=", stringhe[70] as string);
 			}
 			// A missing document file is reported as a [BLOCCO] section and stops the method
 			// before any service call.

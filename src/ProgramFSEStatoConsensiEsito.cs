@@ -59,9 +59,9 @@ namespace ConsoleApplication1
             statoConsensiRichiesta.IdentificativoUtente = ReplaceString("IdentificativoUtente=", aStr[2] as string);
             statoConsensiRichiesta.pinCode = ReplaceString("PinCode=", aStr[3] as string);
             statoConsensiRichiesta.pinCode=statoConsensiRichiesta.pinCode.Trim();
-            // Only a PIN whose trimmed length equals WSVisualizzaPrescritto goes through
+            // Only a PIN whose trimmed length is 10 goes through
             // CriptaOpenSSL; any other length is sent as typed, trimmed.
-            if (statoConsensiRichiesta.pinCode.Length == WSVisualizzaPrescritto)
+            if (statoConsensiRichiesta.pinCode.Length == 10)
             {
                 statoConsensiRichiesta.pinCode = CriptaOpenSSL(statoConsensiRichiesta.pinCode);
                 // An empty result from CriptaOpenSSL ends the call without writing the output
@@ -266,7 +266,7 @@ namespace ConsoleApplication1
 
             esitoCaricamentoDocumentoRichiesta.pinCode = ReplaceString("PinCode=", aStr[3] as string);
             esitoCaricamentoDocumentoRichiesta.pinCode = esitoCaricamentoDocumentoRichiesta.pinCode.Trim();
-            if (esitoCaricamentoDocumentoRichiesta.pinCode.Length == WSVisualizzaPrescritto)
+            if (esitoCaricamentoDocumentoRichiesta.pinCode.Length == 10)
             {
                 esitoCaricamentoDocumentoRichiesta.pinCode = CriptaOpenSSL(esitoCaricamentoDocumentoRichiesta.pinCode);
                 // An empty result from CriptaOpenSSL ends the call without writing the output

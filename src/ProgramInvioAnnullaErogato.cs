@@ -55,15 +55,12 @@ namespace ConsoleApplication1
             {
                 invioErogatoRichiesta.prescrizioneFruita = ReplaceString("PrescrizioneFruita=", lis[8] as string);
                 invioErogatoRichiesta.tipoErogazioneSpec = ReplaceString("TipoErogazioneSpec=", lis[9] as string);
-                // WSInvioPrescritto, WSAnnullaPrescritto and the other named members used as
-                // indexes here act only as line offsets. Changing their values changes which input
-                // line each field is read from.
-                invioErogatoRichiesta.quotaFissa = ReplaceString("QuotaFissa=", lis[WSInvioPrescritto] as string);
-                invioErogatoRichiesta.franchigia = ReplaceString("Franchigia=", lis[WSAnnullaPrescritto] as string);
+                invioErogatoRichiesta.quotaFissa = ReplaceString("QuotaFissa=", lis[11] as string);
+                invioErogatoRichiesta.franchigia = ReplaceString("Franchigia=", lis[12] as string);
             }
             else
             {
-                invioErogatoRichiesta.ticket = ReplaceString("Ticket=", lis[WSVisualizzaPrescritto] as string);
+                invioErogatoRichiesta.ticket = ReplaceString("Ticket=", lis[10] as string);
             }
             invioErogatoRichiesta.pinCode = ReplaceString("PinCode=", lis[0] as string);
             // The PIN is trimmed first so that surrounding spaces do not affect the length test.
@@ -94,21 +91,21 @@ namespace ConsoleApplication1
                     return;
             }
             invioErogatoRichiesta.tipoOperazione = ReplaceString("TipoOperazione=", lis[7] as string);
-            invioErogatoRichiesta.galDirChiamAltro = ReplaceString("GalDirChiamAltro=", lis[WSInterrogaNREUtilizzati] as string);
+            invioErogatoRichiesta.galDirChiamAltro = ReplaceString("GalDirChiamAltro=", lis[13] as string);
             invioErogatoRichiesta.dataSpedizione = ReplaceString("DataSpedizione=", lis[15] as string);
 
             List<WsLib.wsInvioErogato.dettaglioPrescrizioneInvioErogatoType> elenco = new List<WsLib.wsInvioErogato.dettaglioPrescrizioneInvioErogatoType>();
             int i = 18;
-            for (int c = 0; c < (lis.Count-19) / WSVerificaGiorniScadenza; c++)
+            for (int c = 0; c < (lis.Count-19) / 32; c++)
             {
                 WsLib.wsInvioErogato.dettaglioPrescrizioneInvioErogatoType ier = new WsLib.wsInvioErogato.dettaglioPrescrizioneInvioErogatoType();
                 if (!GWSTipoServizio)
                 {
                     ier.descrTestoLiberoNote = ReplaceString("DescrTestoLiberoNote=", lis[i+3] as string);
-                    ier.codBranca = ReplaceString("CodBranca=", lis[i+WSVisualizzaPrescritto] as string);
+                    ier.codBranca = ReplaceString("CodBranca=", lis[i+10] as string);
                     ier.prezzoRimborso = ReplaceString("PrezzoRimborso=", lis[i+18] as string);
-                    ier.codPresidio = ReplaceString("CodPresidio=", lis[i+wsReportMensile730] as string);
-                    ier.codReparto = ReplaceString("CodReparto=", lis[i+wsInterrogazionePuntuale730] as string);
+                    ier.codPresidio = ReplaceString("CodPresidio=", lis[i+24] as string);
+                    ier.codReparto = ReplaceString("CodReparto=", lis[i+25] as string);
                     ier.codCatalogoPrescr = ReplaceString("CodCatalogoPrescr=", lis[i + 26] as string);
                     // Catalogue and product codes are trimmed, while descriptive fields keep their
                     // spacing.
@@ -128,14 +125,14 @@ namespace ConsoleApplication1
                     ier.motivazSostProd = ReplaceString("MotivazSostProd=", lis[i + 7] as string);
                     ier.targa = ReplaceString("Targa=", lis[i + 8] as string);
                     ier.dichTargaDoppia = ReplaceString("DichTargaDoppia=", lis[i + 9] as string);
-                    ier.tipoErogazioneFarm = ReplaceString("TipoErogazioneFarm=", lis[i + WSInvioPrescritto] as string);
-                    ier.ticketConfezione = ReplaceString("TicketConfezione=", lis[i + WSInterrogaNREUtilizzati] as string);
+                    ier.tipoErogazioneFarm = ReplaceString("TipoErogazioneFarm=", lis[i + 11] as string);
+                    ier.ticketConfezione = ReplaceString("TicketConfezione=", lis[i + 13] as string);
                     ier.diffGenerico = ReplaceString("DiffGenerico=", lis[i + 14] as string);
                     ier.onereProd = ReplaceString("OnereProd=", lis[i + 19] as string);
-                    ier.scontoSSN = ReplaceString("ScontoSSN=", lis[i + wsInvioTelematicoSpeseSanitarie730] as string);
-                    ier.extraScontoIndustria = ReplaceString("ExtraScontoIndustria=", lis[i + wsEsitoInvioDatiSpesa730] as string);
-                    ier.extraScontoPayback = ReplaceString("ExtraScontoPayback=", lis[i + wsDettaglioErrori730] as string);
-                    ier.extraScontoDL31052010 = ReplaceString("ExtraScontoDL31052010=", lis[i + wsRicevutaPdf730] as string);
+                    ier.scontoSSN = ReplaceString("ScontoSSN=", lis[i + 20] as string);
+                    ier.extraScontoIndustria = ReplaceString("ExtraScontoIndustria=", lis[i + 21] as string);
+                    ier.extraScontoPayback = ReplaceString("ExtraScontoPayback=", lis[i + 22] as string);
+                    ier.extraScontoDL31052010 = ReplaceString("ExtraScontoDL31052010=", lis[i + 23] as string);
                 }
                 ier.codProdPrest = ReplaceString("CodProdPrest=", lis[i + 1] as string);
                 ier.codProdPrest = ier.codProdPrest.Trim();
@@ -143,17 +140,17 @@ namespace ConsoleApplication1
                 ier.codProdPrestErog = ier.codProdPrestErog.Trim();
                 ier.descrProdPrestErog = ReplaceString("DescrProdPrestErog=", lis[i + 5] as string);
                 ier.flagErog = ReplaceString("FlagErog=", lis[i + 6] as string);
-                ier.prezzo = ReplaceString("Prezzo=", lis[i + WSAnnullaPrescritto] as string);
+                ier.prezzo = ReplaceString("Prezzo=", lis[i + 12] as string);
                 ier.quantitaErogata = ReplaceString("QuantitaErogata=", lis[i + 15] as string);
                 ier.dataIniErog = ReplaceString("DataIniErog=", lis[i + 16] as string);
                 ier.dataFineErog = ReplaceString("DataFineErog=", lis[i + 17] as string);
-                ier.dispFust1 = ReplaceString("DispFust1=", lis[i + WSCambiaPassword] as string);
-                ier.dispFust2 = ReplaceString("DispFust2=", lis[i + WSCambiaPasswordScaduta] as string);
-                ier.dispFust3 = ReplaceString("DispFust3=", lis[i + WSVerificaGiorniScadenza] as string);
+                ier.dispFust1 = ReplaceString("DispFust1=", lis[i + 30] as string);
+                ier.dispFust2 = ReplaceString("DispFust2=", lis[i + 31] as string);
+                ier.dispFust3 = ReplaceString("DispFust3=", lis[i + 32] as string);
                 elenco.Add(ier);
                 // The step must match the stride used in the loop bound. Otherwise blocks overlap
                 // or the last block reads past the end.
-                i = i + WSVerificaGiorniScadenza;
+                i = i + 32;
             }
             invioErogatoRichiesta.ElencoDettagliPrescrInviiErogato = elenco.ToArray();
 

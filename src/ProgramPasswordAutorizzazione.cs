@@ -411,8 +411,8 @@ namespace ConsoleApplication1
                 CheckToken.infoAggiuntive[0] = new info();
                 if (ReplaceString("InfoAggiuntive_Chiave=", riga[9] as string) != "")
                     CheckToken.infoAggiuntive[0].chiave = ReplaceString("InfoAggiuntive_Chiave=", riga[9] as string);
-                if (ReplaceString("InfoAggiuntive_Valore=", riga[WSVisualizzaPrescritto] as string) != "")       // 10
-                    CheckToken.infoAggiuntive[0].valore = ReplaceString("InfoAggiuntive_Valore=", riga[WSVisualizzaPrescritto] as string);
+                if (ReplaceString("InfoAggiuntive_Valore=", riga[10] as string) != "")       // 10
+                    CheckToken.infoAggiuntive[0].valore = ReplaceString("InfoAggiuntive_Valore=", riga[10] as string);
             }
 
 
@@ -585,26 +585,26 @@ namespace ConsoleApplication1
             CreateAuth.applicazione = ReplaceString("Applicazione=", riga[9] as string);                // 9
             CreateAuth.applicazione = CreateAuth.applicazione.Trim();
 
-            if (ReplaceString("Opzioni_Chiave=", riga[WSVisualizzaPrescritto] as string) !="")                // 10
+            if (ReplaceString("Opzioni_Chiave=", riga[10] as string) !="")                // 10
             {
                 CreateAuth.opzioni = new opzione[1];
                 CreateAuth.opzioni[0] = new opzione();
-                if (ReplaceString("Opzioni_Chiave=", riga[WSVisualizzaPrescritto] as string) !="")
-                    CreateAuth.opzioni[0].chiave = ReplaceString("Opzioni_Chiave=", riga[WSVisualizzaPrescritto] as string);
-                if (ReplaceString("Opzioni_Valore=", riga[WSInvioPrescritto] as string) != "")              // 11
-                    CreateAuth.opzioni[0].valore = ReplaceString("Opzioni_Valore=", riga[WSInvioPrescritto] as string);
+                if (ReplaceString("Opzioni_Chiave=", riga[10] as string) !="")
+                    CreateAuth.opzioni[0].chiave = ReplaceString("Opzioni_Chiave=", riga[10] as string);
+                if (ReplaceString("Opzioni_Valore=", riga[11] as string) != "")              // 11
+                    CreateAuth.opzioni[0].valore = ReplaceString("Opzioni_Valore=", riga[11] as string);
             }
 
             // As with options, at most one infoAggiuntive entry is sent, and only when the key
             // line is non-empty.
-            if (ReplaceString("InfoAggiuntive_Chiave=", riga[WSAnnullaPrescritto] as string) != "")                // 12
+            if (ReplaceString("InfoAggiuntive_Chiave=", riga[12] as string) != "")                // 12
             {
                 CreateAuth.infoAggiuntive = new info[1];
                 CreateAuth.infoAggiuntive[0] = new info();
-                if (ReplaceString("InfoAggiuntive_Chiave=", riga[WSAnnullaPrescritto] as string) !="")
-                    CreateAuth.infoAggiuntive[0].chiave = ReplaceString("InfoAggiuntive_Chiave=", riga[WSAnnullaPrescritto] as string);
-                if (ReplaceString("InfoAggiuntive_Valore=", riga[WSInterrogaNREUtilizzati] as string) != "")       // 13
-                    CreateAuth.infoAggiuntive[0].valore = ReplaceString("InfoAggiuntive_Valore=", riga[WSInterrogaNREUtilizzati] as string);
+                if (ReplaceString("InfoAggiuntive_Chiave=", riga[12] as string) !="")
+                    CreateAuth.infoAggiuntive[0].chiave = ReplaceString("InfoAggiuntive_Chiave=", riga[12] as string);
+                if (ReplaceString("InfoAggiuntive_Valore=", riga[13] as string) != "")       // 13
+                    CreateAuth.infoAggiuntive[0].valore = ReplaceString("InfoAggiuntive_Valore=", riga[13] as string);
             }
 
 

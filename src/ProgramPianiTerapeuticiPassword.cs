@@ -49,10 +49,7 @@ namespace ConsoleApplication1
             // nor get encrypted with the PIN.
             annullamento_pianoTerapeutico_AIFA_request.pinCode = annullamento_pianoTerapeutico_AIFA_request.pinCode.Trim();
             var strPinCode = annullamento_pianoTerapeutico_AIFA_request.pinCode;
-            // The same constant WSVisualizzaPrescritto is both the PIN length that triggers
-            // encryption and the index of the Valore line below, so changing its value moves both
-            // at once.
-            if (strPinCode.Length == WSVisualizzaPrescritto)
+            if (strPinCode.Length == 10)
             {
                 //cripta la stringa
                 strPinCode = CriptaOpenSSL(strPinCode);
@@ -85,7 +82,7 @@ namespace ConsoleApplication1
             var opz = new WsLib.wsAnnullamentoPianoTerapeuticoAifa.opzioniType();
             opz.chiave = ReplaceString("Chiave=", arrReq[8] as string);
             opz.tipo = ReplaceString("Tipo=", arrReq[9] as string);
-            opz.valore = ReplaceString("Valore=", arrReq[WSVisualizzaPrescritto] as string);
+            opz.valore = ReplaceString("Valore=", arrReq[10] as string);
             // The service always receives exactly one option entry, built from the Chiave, Tipo
             // and Valore lines.
             annullamento_pianoTerapeutico_AIFA_request.OpzioniRequest =
@@ -224,7 +221,7 @@ namespace ConsoleApplication1
             trasmissione_pianiTerapeutici_AIFA_request.pinCode = ReplaceString("PinCode=", arrReq[2] as string);
             trasmissione_pianiTerapeutici_AIFA_request.pinCode = trasmissione_pianiTerapeutici_AIFA_request.pinCode.Trim();
             var strPinCode = trasmissione_pianiTerapeutici_AIFA_request.pinCode;
-            if (strPinCode.Length == WSVisualizzaPrescritto)
+            if (strPinCode.Length == 10)
             {
                 //cripta la stringa
                 strPinCode = CriptaOpenSSL(strPinCode);
@@ -241,10 +238,7 @@ namespace ConsoleApplication1
             trasmissione_pianiTerapeutici_AIFA_request.tipoOperazione = ReplaceString("TipoOperazione=", arrReq[8] as string);
             trasmissione_pianiTerapeutici_AIFA_request.numProtocollo = ReplaceString("NumProtocollo=", arrReq[9] as string);
             var opz = new WsLib.wsTrasmissionePianiTerapeuticiAifa.opzioniType();
-            // The option lines are found at the index held by WSInterrogaNREUtilizzati and at
-            // indexes 14 and 15, so the input layout for this call depends on that constant's
-            // value.
-            opz.chiave = ReplaceString("Chiave=", arrReq[WSInterrogaNREUtilizzati] as string);
+            opz.chiave = ReplaceString("Chiave=", arrReq[13] as string);
             opz.tipo = ReplaceString("Tipo=", arrReq[14] as string);
             opz.valore = ReplaceString("Valore=", arrReq[15] as string);
             trasmissione_pianiTerapeutici_AIFA_request.OpzioniRequest =
@@ -431,9 +425,8 @@ namespace ConsoleApplication1
             elenco_protocolli_AIFA_request.pinCode = ReplaceString("PinCode=", arrReq[0] as string);
             elenco_protocolli_AIFA_request.pinCode = elenco_protocolli_AIFA_request.pinCode.Trim();
             var strPinCode = elenco_protocolli_AIFA_request.pinCode;
-            // PIN encryption follows the same length rule as the cancel call, tied to
-            // WSVisualizzaPrescritto.
-            if (strPinCode.Length == WSVisualizzaPrescritto)
+            // PIN encryption follows the same length rule as the cancel call.
+            if (strPinCode.Length == 10)
             {
                 //cripta la stringa
                 strPinCode = CriptaOpenSSL(strPinCode);
@@ -463,16 +456,11 @@ namespace ConsoleApplication1
             elenco_protocolli_AIFA_request.argomento = ReplaceString("Argomento=", arrReq[7] as string);
             elenco_protocolli_AIFA_request.listaPiani = ReplaceString("ListaPiani=", arrReq[8] as string);
             elenco_protocolli_AIFA_request.dataInizioPeriodo = ReplaceString("DataInizioPeriodo=", arrReq[9] as string);
-            // The end date sits at index WSVisualizzaPrescritto, the same constant used for the
-            // PIN length test above.
-            elenco_protocolli_AIFA_request.dataFinePeriodo = ReplaceString("DataFinePeriodo=", arrReq[WSVisualizzaPrescritto] as string);
+            elenco_protocolli_AIFA_request.dataFinePeriodo = ReplaceString("DataFinePeriodo=", arrReq[10] as string);
             var opz = new WsLib.wsElencoProtocolliPianiTerapeutici.opzioniType();
-            // The three option lines are located through WSInvioPrescritto, WSAnnullaPrescritto
-            // and WSInterrogaNREUtilizzati, so the input layout depends on those constants'
-            // values.
-            opz.chiave = ReplaceString("Chiave=", arrReq[WSInvioPrescritto] as string);
-            opz.tipo = ReplaceString("Tipo=", arrReq[WSAnnullaPrescritto] as string);
-            opz.valore = ReplaceString("Valore=", arrReq[WSInterrogaNREUtilizzati] as string);
+            opz.chiave = ReplaceString("Chiave=", arrReq[11] as string);
+            opz.tipo = ReplaceString("Tipo=", arrReq[12] as string);
+            opz.valore = ReplaceString("Valore=", arrReq[13] as string);
             elenco_protocolli_AIFA_request.OpzioniRequest =
                 new WsLib.wsElencoProtocolliPianiTerapeutici.opzioniType[1];
             elenco_protocolli_AIFA_request.OpzioniRequest[0] = opz;

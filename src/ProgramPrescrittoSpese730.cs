@@ -63,10 +63,10 @@ namespace ConsoleApplication1
 
             //elimino eventuali spazi
             InvioPrescritto.pinCode = InvioPrescritto.pinCode.Trim();
-            // A trimmed PIN whose length equals WSVisualizzaPrescritto goes through CriptaOpenSSL;
+            // A trimmed PIN whose length is 10 goes through CriptaOpenSSL;
             // any other length is sent exactly as read. An empty result from CriptaOpenSSL ends
             // the method, and this method then writes no output file.
-            if (InvioPrescritto.pinCode.Length == WSVisualizzaPrescritto)
+            if (InvioPrescritto.pinCode.Length == 10)
             {
                 InvioPrescritto.pinCode = CriptaOpenSSL(InvioPrescritto.pinCode);
                 if (InvioPrescritto.pinCode == "")
@@ -84,11 +84,8 @@ namespace ConsoleApplication1
             InvioPrescritto.codStruttura = ReplaceString("CodStruttura=", FileArray[5] as string);
             InvioPrescritto.codSpecializzazione = ReplaceString("CodSpecializzazione=", FileArray[6] as string);
             InvioPrescritto.nre = ReplaceString("Nre=", FileArray[9] as string);
-            // From here several row indexes are named constants, not literals. The same constants
-            // also serve as the PIN length test and as offsets inside each detail block, so
-            // changing one moves every one of those uses together.
-            InvioPrescritto.tipoRic = ReplaceString("TipoRic=", FileArray[WSVisualizzaPrescritto] as string);
-            InvioPrescritto.codiceAss = ReplaceString("CodiceAss=", FileArray[WSInvioPrescritto] as string);
+            InvioPrescritto.tipoRic = ReplaceString("TipoRic=", FileArray[10] as string);
+            InvioPrescritto.codiceAss = ReplaceString("CodiceAss=", FileArray[11] as string);
 
             InvioPrescritto.codiceAss = InvioPrescritto.codiceAss.Trim();
             // Only a 16-character value is passed to CriptaOpenSSL; any other length is sent
@@ -102,8 +99,8 @@ namespace ConsoleApplication1
                 }
             }
 
-            InvioPrescritto.cognNome = ReplaceString("CognNome=", FileArray[WSAnnullaPrescritto] as string);
-            InvioPrescritto.indirizzo = ReplaceString("Indirizzo=", FileArray[WSInterrogaNREUtilizzati] as string);
+            InvioPrescritto.cognNome = ReplaceString("CognNome=", FileArray[12] as string);
+            InvioPrescritto.indirizzo = ReplaceString("Indirizzo=", FileArray[13] as string);
             InvioPrescritto.oscuramDati = ReplaceString("OscuramDati=", FileArray[14] as string);
             InvioPrescritto.numTessSasn = ReplaceString("NumTessSasn=", FileArray[15] as string);
             InvioPrescritto.socNavigaz = ReplaceString("SocNavigaz=", FileArray[16] as string);
@@ -115,21 +112,21 @@ namespace ConsoleApplication1
 
             InvioPrescritto.ricettaInterna = ReplaceString("RicettaInterna=", FileArray[18] as string);
             InvioPrescritto.codEsenzione = ReplaceString("CodEsenzione=", FileArray[19] as string);
-            InvioPrescritto.nonEsente = ReplaceString("NonEsente=", FileArray[wsInvioTelematicoSpeseSanitarie730] as string);
-            InvioPrescritto.reddito = ReplaceString("Reddito=", FileArray[wsEsitoInvioDatiSpesa730] as string);
-            InvioPrescritto.codDiagnosi = ReplaceString("CodDiagnosi=", FileArray[wsDettaglioErrori730] as string);
-            InvioPrescritto.descrizioneDiagnosi = ReplaceString("DescrizioneDiagnosi=", FileArray[wsRicevutaPdf730] as string);
-            InvioPrescritto.dataCompilazione = ReplaceString("DataCompilazione=", FileArray[wsReportMensile730] as string);
-            InvioPrescritto.tipoVisita = ReplaceString("TipoVisita=", FileArray[wsInterrogazionePuntuale730] as string);
+            InvioPrescritto.nonEsente = ReplaceString("NonEsente=", FileArray[20] as string);
+            InvioPrescritto.reddito = ReplaceString("Reddito=", FileArray[21] as string);
+            InvioPrescritto.codDiagnosi = ReplaceString("CodDiagnosi=", FileArray[22] as string);
+            InvioPrescritto.descrizioneDiagnosi = ReplaceString("DescrizioneDiagnosi=", FileArray[23] as string);
+            InvioPrescritto.dataCompilazione = ReplaceString("DataCompilazione=", FileArray[24] as string);
+            InvioPrescritto.tipoVisita = ReplaceString("TipoVisita=", FileArray[25] as string);
             InvioPrescritto.dispReg = ReplaceString("DispReg=", FileArray[26] as string);
             InvioPrescritto.provAssistito = ReplaceString("ProvAssistito=", FileArray[27] as string);
             InvioPrescritto.aslAssistito = ReplaceString("AslAssistito=", FileArray[28] as string);
             InvioPrescritto.indicazionePrescr = ReplaceString("IndicazionePrescr=", FileArray[29] as string);
-            InvioPrescritto.altro = ReplaceString("Altro=", FileArray[WSCambiaPassword] as string);
-            InvioPrescritto.classePriorita = ReplaceString("ClassePriorita=", FileArray[WSCambiaPasswordScaduta] as string);
-            InvioPrescritto.statoEstero = ReplaceString("StatoEstero=", FileArray[WSVerificaGiorniScadenza] as string);
-            InvioPrescritto.istituzCompetente = ReplaceString("IstituzCompetente=", FileArray[WSRecuperaDomande] as string);
-            InvioPrescritto.numIdentPers = ReplaceString("NumIdentPers=", FileArray[WSRipristinaPassword] as string);
+            InvioPrescritto.altro = ReplaceString("Altro=", FileArray[30] as string);
+            InvioPrescritto.classePriorita = ReplaceString("ClassePriorita=", FileArray[31] as string);
+            InvioPrescritto.statoEstero = ReplaceString("StatoEstero=", FileArray[32] as string);
+            InvioPrescritto.istituzCompetente = ReplaceString("IstituzCompetente=", FileArray[33] as string);
+            InvioPrescritto.numIdentPers = ReplaceString("NumIdentPers=", FileArray[34] as string);
             InvioPrescritto.numIdentTess = ReplaceString("NumIdentTess=", FileArray[35] as string);
             InvioPrescritto.dataNascitaEstero = ReplaceString("DataNascitaEstero=", FileArray[36] as string);
             InvioPrescritto.dataScadTessera = ReplaceString("DataScadTessera=", FileArray[37] as string);
@@ -148,7 +145,7 @@ namespace ConsoleApplication1
                 dettaglioPrescrizioneType elem = new WsLib.wsInvioPrescritto.dettaglioPrescrizioneType();
                 // GWSTipoServizio is false only for TipoPrescrizione "P". Then product rows
                 // (offsets 1, 2, 5, 6) are read; otherwise the equivalence-group rows (3, 4, 7, 8,
-                // 9 and the WSVisualizzaPrescritto offset) are read. The rows of the other kind
+                // 9 and 10) are read. The rows of the other kind
                 // must still be present in the file, but they are ignored.
                 if (GWSTipoServizio == false)
                 {
@@ -165,12 +162,12 @@ namespace ConsoleApplication1
                     elem.nonSost = ReplaceString("NonSost=", FileArray[LastRow + 7] as string);
                     elem.motivazNote = ReplaceString("MotivazNote=", FileArray[LastRow + 8] as string);
                     elem.codMotivazione = ReplaceString("CodMotivazione=", FileArray[LastRow + 9] as string);
-                    elem.notaProd = ReplaceString("NotaProd=", FileArray[LastRow + WSVisualizzaPrescritto] as string);
+                    elem.notaProd = ReplaceString("NotaProd=", FileArray[LastRow + 10] as string);
                 }
 
-                elem.quantita = ReplaceString("Quantita=", FileArray[LastRow+ WSInvioPrescritto] as string);
-                elem.prescrizione1 = ReplaceString("Prescrizione1=", FileArray[LastRow + WSAnnullaPrescritto] as string);
-                elem.prescrizione2 = ReplaceString("Prescrizione2=", FileArray[LastRow + WSInterrogaNREUtilizzati] as string);
+                elem.quantita = ReplaceString("Quantita=", FileArray[LastRow+ 11] as string);
+                elem.prescrizione1 = ReplaceString("Prescrizione1=", FileArray[LastRow + 12] as string);
+                elem.prescrizione2 = ReplaceString("Prescrizione2=", FileArray[LastRow + 13] as string);
                 elem.codCatalogoPrescr = ReplaceString("CodCatalogoPrescr=", FileArray[LastRow + 14] as string);
                 elem.tipoAccesso = ReplaceString("TipoAccesso=", FileArray[LastRow + 15] as string);
                 elem.numeroNota = ReplaceString("NumeroNota=", FileArray[LastRow + 16] as string);
@@ -180,14 +177,14 @@ namespace ConsoleApplication1
 
                 // NumeroSedute is assigned only when non-empty, so an empty row leaves numsedute
                 // unassigned on the element.
-                if (ReplaceString("NumeroSedute=", FileArray[LastRow + wsInvioTelematicoSpeseSanitarie730] as string) != "")
+                if (ReplaceString("NumeroSedute=", FileArray[LastRow + 20] as string) != "")
                 {
-                    elem.numsedute = ReplaceString("NumeroSedute=", FileArray[LastRow + wsInvioTelematicoSpeseSanitarie730] as string);
+                    elem.numsedute = ReplaceString("NumeroSedute=", FileArray[LastRow + 20] as string);
                 }
                 DettagliPrescrizioni.Add(elem);
                 // The step equals the offset used for the NumeroSedute row, so the next block
                 // starts on the row right after it.
-                LastRow = LastRow + wsInvioTelematicoSpeseSanitarie730;
+                LastRow = LastRow + 20;
             }
             // With no detail blocks this is an empty array, not null.
             InvioPrescritto.ElencoDettagliPrescrizioni = DettagliPrescrizioni.ToArray();
@@ -347,7 +344,7 @@ namespace ConsoleApplication1
 
             //elimino eventuali spazi
             Richiesta.pinCode = Richiesta.pinCode.Trim();
-            if (Richiesta.pinCode.Length == WSVisualizzaPrescritto)
+            if (Richiesta.pinCode.Length == 10)
             {
                 Richiesta.pinCode = CriptaOpenSSL(Richiesta.pinCode);
                 if (Richiesta.pinCode == "")
@@ -517,9 +514,9 @@ namespace ConsoleApplication1
             //elimino eventuali spazi
             Richiesta.pincodeInvianteCifrato = Richiesta.pincodeInvianteCifrato.Trim();
             // Although the key names the PIN as already encrypted, a value of length
-            // WSVisualizzaPrescritto is still passed through CriptaOpenSSL. This runs before the
+            // 10 is still passed through CriptaOpenSSL. This runs before the
             // file is read, so an encryption failure returns without writing an output file.
-            if (Richiesta.pincodeInvianteCifrato.Length == WSVisualizzaPrescritto)
+            if (Richiesta.pincodeInvianteCifrato.Length == 10)
             {
                 Richiesta.pincodeInvianteCifrato = CriptaOpenSSL(Richiesta.pincodeInvianteCifrato);
                 if (Richiesta.pincodeInvianteCifrato == "")
@@ -653,7 +650,7 @@ namespace ConsoleApplication1
 
             Richiesta.pinCode = ReplaceString("PinCode=", FileArray[0] as string);
             Richiesta.pinCode = Richiesta.pinCode.Trim();
-            if (Richiesta.pinCode.Length == WSVisualizzaPrescritto)
+            if (Richiesta.pinCode.Length == 10)
             {
                 Richiesta.pinCode = CriptaOpenSSL(Richiesta.pinCode);
                 if (Richiesta.pinCode == "")

@@ -17,8 +17,8 @@ namespace ConsoleApplication1
     {
         /// <summary>
         /// Builds a revoke request from the input file, calls the service and writes the outcome
-        /// into the output file. Fields are taken by line position (0 to 9, plus the line at index
-        /// WSVisualizzaPrescritto), so the input lines must keep that order.
+        /// into the output file. Fields are taken by line position (0 to 10), so the input lines
+        /// must keep that order.
         /// </summary>
         static void RevokeAuth()
         {
@@ -80,10 +80,8 @@ namespace ConsoleApplication1
                 req.infoAggiuntive[0] = new info();
                 if (ReplaceString("InfoAggiuntive_Chiave=", (string)listaLinee[9]) != "")
                     req.infoAggiuntive[0].chiave = ReplaceString("InfoAggiuntive_Chiave=", (string)listaLinee[9]);
-                // The value is read from the line at index WSVisualizzaPrescritto, not from a
-                // fixed position.
-                if (ReplaceString("InfoAggiuntive_Valore=", (string)listaLinee[WSVisualizzaPrescritto]) != "")
-                    req.infoAggiuntive[0].valore = ReplaceString("InfoAggiuntive_Valore=", (string)listaLinee[WSVisualizzaPrescritto]);
+                if (ReplaceString("InfoAggiuntive_Valore=", (string)listaLinee[10]) != "")
+                    req.infoAggiuntive[0].valore = ReplaceString("InfoAggiuntive_Valore=", (string)listaLinee[10]);
             }
 
             // The factory is created outside the try, so failures while building the client are

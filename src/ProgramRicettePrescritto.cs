@@ -68,9 +68,9 @@ namespace ConsoleApplication1
             // Trim runs before the length test, so leading or trailing spaces in the file don't
             // move a plain PIN off the expected length.
             objElencoRicetteRichiesta.pinCode = objElencoRicetteRichiesta.pinCode.Trim();
-            // Only a PIN whose trimmed length equals WSVisualizzaPrescritto is encrypted. Any
+            // Only a PIN whose trimmed length is 10 is encrypted. Any
             // other length goes to the service as read.
-            if (objElencoRicetteRichiesta.pinCode.Length == WSVisualizzaPrescritto)
+            if (objElencoRicetteRichiesta.pinCode.Length == 10)
             {
                 //30/09/2019 Gestione OpenSSL
                 objElencoRicetteRichiesta.pinCode = CriptaOpenSSL(objElencoRicetteRichiesta.pinCode);
@@ -330,7 +330,7 @@ namespace ConsoleApplication1
             objVisualizzaPrescrittoRichiesta.pinCode = objVisualizzaPrescrittoRichiesta.pinCode.Trim();
             // The length rule is the same as in ElencoRicette, and the PIN is the only value
             // encrypted for this request.
-            if (objVisualizzaPrescrittoRichiesta.pinCode.Length == WSVisualizzaPrescritto)
+            if (objVisualizzaPrescrittoRichiesta.pinCode.Length == 10)
             {
                 //30/09/2019 Gestione OpenSSL
                 objVisualizzaPrescrittoRichiesta.pinCode = CriptaOpenSSL(objVisualizzaPrescrittoRichiesta.pinCode);
@@ -606,9 +606,9 @@ namespace ConsoleApplication1
             //
             objAnnullaPrescrittoRichiesta.pinCode = ReplaceString("PinCode=", Lista[0] as string);
             objAnnullaPrescrittoRichiesta.pinCode = objAnnullaPrescrittoRichiesta.pinCode.Trim();
-            // Same length rule: only a PIN of WSVisualizzaPrescritto characters is encrypted, and
+            // Same length rule: only a PIN of 10 characters is encrypted, and
             // an empty encryption result ends the method with no output.
-            if (objAnnullaPrescrittoRichiesta.pinCode.Length == WSVisualizzaPrescritto)
+            if (objAnnullaPrescrittoRichiesta.pinCode.Length == 10)
             {
                 //30/09/2019 Gestione OpenSSL
                 objAnnullaPrescrittoRichiesta.pinCode = CriptaOpenSSL(objAnnullaPrescrittoRichiesta.pinCode);

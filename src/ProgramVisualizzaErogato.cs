@@ -55,10 +55,10 @@ namespace ConsoleApplication1
             VisualizzaErogatoRichiesta obj = new VisualizzaErogatoRichiesta();
             obj.pinCode = ReplaceString("PinCode=", corr[0] as string);
             obj.pinCode = obj.pinCode.Trim();
-            // Only a PIN whose trimmed length equals WSVisualizzaPrescritto goes through
+            // Only a PIN whose trimmed length is 10 goes through
             // CriptaOpenSSL; any other length is sent as read. An empty result ends the method
             // with no call made and no output file written.
-            if (obj.pinCode.Length == WSVisualizzaPrescritto) { obj.pinCode = CriptaOpenSSL(obj.pinCode); if (obj.pinCode == "") { return; } }
+            if (obj.pinCode.Length == 10) { obj.pinCode = CriptaOpenSSL(obj.pinCode); if (obj.pinCode == "") { return; } }
             obj.codiceRegioneErogatore = ReplaceString("CodiceRegioneErogatore=", corr[1] as string);
             obj.codiceAslErogatore = ReplaceString("CodiceAslErogatore=", corr[2] as string);
             obj.codiceSsaErogatore = ReplaceString("CodiceSsaErogatore=", corr[3] as string);
@@ -393,9 +393,9 @@ namespace ConsoleApplication1
             VisualizzaErogatoRichiesta obj = new VisualizzaErogatoRichiesta();
             obj.pinCode = ReplaceString("PinCode=", corr[0] as string);
             obj.pinCode = obj.pinCode.Trim();
-            // Only a PIN of length WSVisualizzaPrescritto is encrypted. An empty result ends the
+            // Only a PIN of length 10 is encrypted. An empty result ends the
             // method with no call and no output file.
-            if (obj.pinCode.Length == WSVisualizzaPrescritto) { obj.pinCode = CriptaOpenSSL(obj.pinCode); if (obj.pinCode == "") { return; } }
+            if (obj.pinCode.Length == 10) { obj.pinCode = CriptaOpenSSL(obj.pinCode); if (obj.pinCode == "") { return; } }
             obj.codiceRegioneErogatore = ReplaceString("CodiceRegioneErogatore=", corr[1] as string);
             obj.codiceAslErogatore = ReplaceString("CodiceAslErogatore=", corr[2] as string);
             obj.codiceSsaErogatore = ReplaceString("CodiceSsaErogatore=", corr[3] as string);
