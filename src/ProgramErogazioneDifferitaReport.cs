@@ -62,19 +62,19 @@ namespace ConsoleApplication1
             // GWSTipoServizio is true exactly when TipoErogazioneSpec is empty, and it chooses
             // which header and detail fields get filled. It is a static field, so anything running
             // later sees the value left by this call.
-            GWSTipoServizio = !(Richiesta.tipoErogazioneSpec != "");
+            GWSTipoServizio = Richiesta.tipoErogazioneSpec == "";
             if (GWSTipoServizio == false)
             {
                 // These four fields are set only when TipoErogazioneSpec is non-empty. In the
                 // other case Ticket is the only branch-specific header field.
                 Richiesta.prescrizioneFruita = ReplaceString("PrescrizioneFruita=", ContenuFileInput[30] as String);
-                Richiesta.tipoErogazioneSpec = ReplaceString("TipoErogazioneSpec=", ContenuFileInput[31] as String); ;
-                Richiesta.quotaFissa = ReplaceString("QuotaFissa=", ContenuFileInput[33] as String); ;
-                Richiesta.franchigia = ReplaceString("Franchigia=", ContenuFileInput[34] as String); ;
+                Richiesta.tipoErogazioneSpec = ReplaceString("TipoErogazioneSpec=", ContenuFileInput[31] as String);
+                Richiesta.quotaFissa = ReplaceString("QuotaFissa=", ContenuFileInput[33] as String);
+                Richiesta.franchigia = ReplaceString("Franchigia=", ContenuFileInput[34] as String);
             }
             else
             {
-                Richiesta.ticket = ReplaceString("Ticket=", ContenuFileInput[32] as String); ;
+                Richiesta.ticket = ReplaceString("Ticket=", ContenuFileInput[32] as String);
             }
 
             // The value is trimmed before the length check, so surrounding spaces do not affect
@@ -98,9 +98,9 @@ namespace ConsoleApplication1
             Richiesta.codiceAslErogatore = ReplaceString("CodiceAslErogatore=", ContenuFileInput[2] as String);
             Richiesta.codiceSsaErogatore = ReplaceString("CodiceSsaErogatore=", ContenuFileInput[3] as String);
             Richiesta.pwd = "";
-            Richiesta.numSegnalazioneAnomalia = ReplaceString("NumSegnalazioneAnomalia=", ContenuFileInput[5] as String); ;
-            Richiesta.nre = ReplaceString("Nre=", ContenuFileInput[6] as String); ;
-            Richiesta.cfMedico1 = ReplaceString("CfMedico1=", ContenuFileInput[7] as String); ;
+            Richiesta.numSegnalazioneAnomalia = ReplaceString("NumSegnalazioneAnomalia=", ContenuFileInput[5] as String);
+            Richiesta.nre = ReplaceString("Nre=", ContenuFileInput[6] as String);
+            Richiesta.cfMedico1 = ReplaceString("CfMedico1=", ContenuFileInput[7] as String);
             Richiesta.cfAssistito = ReplaceString("CfAssistito=", ContenuFileInput[8] as String);
             Richiesta.cfAssistito = Richiesta.cfAssistito.Trim();
 
@@ -115,8 +115,8 @@ namespace ConsoleApplication1
                 }
             }
             
-            Richiesta.galDirChiamAltro = ReplaceString("GalDirChiamAltro=", ContenuFileInput[35] as String); ;
-            Richiesta.dataSpedizione = ReplaceString("DataSpedizione=", ContenuFileInput[37] as String); ;
+            Richiesta.galDirChiamAltro = ReplaceString("GalDirChiamAltro=", ContenuFileInput[35] as String);
+            Richiesta.dataSpedizione = ReplaceString("DataSpedizione=", ContenuFileInput[37] as String);
 
             List<dettaglioPrescrizioneInvioDiffErogatoType> wsdinvioRichiestaDettaglioPrescrizioneInviiDiffErogato = new List<dettaglioPrescrizioneInvioDiffErogatoType>();
 

@@ -50,7 +50,7 @@ namespace ConsoleApplication1
             // pharmacy fields. Any other value sends PrescrizioneFruita, QuotaFissa and Franchigia
             // instead. The same flag later decides whether the ticket section is written to the
             // output.
-            GWSTipoServizio = (invioErogatoRichiesta.tipoErogazioneSpec == "") ? true : false;
+            GWSTipoServizio = invioErogatoRichiesta.tipoErogazioneSpec == "";
             if (!GWSTipoServizio)
             {
                 invioErogatoRichiesta.prescrizioneFruita = ReplaceString("PrescrizioneFruita=", lis[8] as string);

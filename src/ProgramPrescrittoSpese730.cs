@@ -108,7 +108,7 @@ namespace ConsoleApplication1
 
             // ToUpper makes the test case-insensitive, so "p" also gives false. The flag is a
             // shared static that the detail loop below reads again.
-            GWSTipoServizio = (InvioPrescritto.tipoPrescrizione.ToUpper() == "P") ? false : true;
+            GWSTipoServizio = InvioPrescritto.tipoPrescrizione.ToUpper() != "P";
 
             InvioPrescritto.ricettaInterna = ReplaceString("RicettaInterna=", FileArray[18] as string);
             InvioPrescritto.codEsenzione = ReplaceString("CodEsenzione=", FileArray[19] as string);

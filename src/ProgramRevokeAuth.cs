@@ -94,12 +94,12 @@ namespace ConsoleApplication1
                 RevokeAuthRes res = client.revoke(req);
 
                 string finalString = "[" + GTipoWS.ToString() + "]\r\n";
-                finalString = finalString + "CodEsito=" + (string)res.codEsito + "\r\n";
+                finalString = finalString + "CodEsito=" + res.codEsito + "\r\n";
                 if (res.info != null)
                 {
                     finalString = finalString + "[INFOREVOKE]\r\n";
-                    finalString = finalString + "Chiave=" + (string)res.info.chiave + "\r\n";
-                    finalString = finalString + "Valore=" + (string)res.info.valore + "\r\n";
+                    finalString = finalString + "Chiave=" + res.info.chiave + "\r\n";
+                    finalString = finalString + "Valore=" + res.info.valore + "\r\n";
                 }
                 if (res.comunicazioni != null)
                 {
@@ -109,9 +109,9 @@ namespace ConsoleApplication1
                         {
                             // Section numbers follow the array index, so null entries leave gaps,
                             // for example COMUNICAZIONI0 then COMUNICAZIONI2.
-                            finalString = finalString + "[COMUNICAZIONI" + (string)i.ToString() + "]\r\n";
-                            finalString = finalString + "Codice=" + (string)res.comunicazioni[i].codice + "\r\n";
-                            finalString = finalString + "Messaggio=" + (string)res.comunicazioni[i].messaggio + "\r\n";
+                            finalString = finalString + "[COMUNICAZIONI" + i.ToString() + "]\r\n";
+                            finalString = finalString + "Codice=" + res.comunicazioni[i].codice + "\r\n";
+                            finalString = finalString + "Messaggio=" + res.comunicazioni[i].messaggio + "\r\n";
                         }
                     }
                 }
@@ -121,10 +121,10 @@ namespace ConsoleApplication1
                     {
                         if (res.errori[i] != null)
                         {
-                            finalString = finalString + "[ERRORI" + (string)i.ToString() + "]\r\n";
-                            finalString = finalString + "TipoErrore=" + (string)res.errori[i].tipoErrore + "\r\n";
-                            finalString = finalString + "CodEsito=" + (string)res.errori[i].codEsito + "\r\n";
-                            finalString = finalString + "DescrEsito=" + (string)res.errori[i].descrEsito + "\r\n";
+                            finalString = finalString + "[ERRORI" + i.ToString() + "]\r\n";
+                            finalString = finalString + "TipoErrore=" + res.errori[i].tipoErrore + "\r\n";
+                            finalString = finalString + "CodEsito=" + res.errori[i].codEsito + "\r\n";
+                            finalString = finalString + "DescrEsito=" + res.errori[i].descrEsito + "\r\n";
                         }
                     }
                 }
@@ -140,7 +140,7 @@ namespace ConsoleApplication1
             catch (TimeoutException e)
             {
                 string finalString = "[BLOCCO]\r\n";
-                finalString = finalString + "Messaggio=" + (string)e.Message + "\r\n";
+                finalString = finalString + "Messaggio=" + e.Message + "\r\n";
 
                 finalString = InfoAutore(finalString);
 
@@ -154,7 +154,7 @@ namespace ConsoleApplication1
                 // FaultException derives from CommunicationException, so this catch must stay
                 // ahead of the general one or it would never be reached.
                 string finalString = "[BLOCCO]\r\n";
-                finalString = finalString + "Messaggio=" + (string)e.Message + "\r\n";
+                finalString = finalString + "Messaggio=" + e.Message + "\r\n";
 
                 finalString = InfoAutore(finalString);
 
@@ -167,7 +167,7 @@ namespace ConsoleApplication1
             {
                 string finalString = "[BLOCCO]\r\n";
                 // Only communication failures also write the stack trace after the message.
-                finalString = finalString + "Messaggio=" + (string)e.Message + e.StackTrace + "\r\n";
+                finalString = finalString + "Messaggio=" + e.Message + e.StackTrace + "\r\n";
 
                 finalString = InfoAutore(finalString);
 

@@ -146,7 +146,7 @@ namespace ConsoleApplication1
 
                 // True only when tipoPrescrizione is exactly "F". Any other value, null included,
                 // sets false, overwriting the previous value of this shared field.
-                GWSTipoServizio = object_out.tipoPrescrizione == "F" ? true : false;
+                GWSTipoServizio = object_out.tipoPrescrizione == "F";
 
                 //Ciclo sull'elenco degli elementi presenti nell'elenco dei Dettagli della Prescrizione Visualizzata dell'Erogato
                 if (object_out.ElencoDettagliPrescrVisualErogato != null)
