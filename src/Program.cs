@@ -30,72 +30,72 @@ namespace ConsoleApplication1
                 return d == SslPolicyErrors.None;
             };
 
-            ArrayList GFileWSInput_Lines = new ArrayList();
+            ArrayList righe = new ArrayList();
 
             // If the file is missing, the list stays empty and the fixed-index reads below throw
             // before any output file is written.
             if (File.Exists(GPathFile + "\\" + GFileNameWSInput))
             {
-                System.IO.StreamReader GReadT = new System.IO.StreamReader(GPathFile + "\\" + GFileNameWSInput);
+                System.IO.StreamReader lettore = new System.IO.StreamReader(GPathFile + "\\" + GFileNameWSInput);
                 // The empty start value only lets the loop run once; a null from ReadLine marks
                 // end of file and is not stored.
                 string linea = "";
                 while (linea != null)
                 {
-                    linea = GReadT.ReadLine();
+                    linea = lettore.ReadLine();
                     if (linea != null)
                     {
-                        GFileWSInput_Lines.Add(linea);
+                        righe.Add(linea);
                     }
                 }
 
-                GReadT.Close();
+                lettore.Close();
             }
 
-            VisualizzaRicettaRichiesta visualizzaPrescritto = new VisualizzaRicettaRichiesta();
+            VisualizzaRicettaRichiesta ricettaRichiesta = new VisualizzaRicettaRichiesta();
             // The input file is positional: index 0 PinCode, 1 region, 2 ASL, 3 SSA, 5 Nre, 6
             // CfAssistito. Index 4 is never read, so reordering or inserting lines shifts every
             // field.
-            visualizzaPrescritto.pinCode = ReplaceString("PinCode=", GFileWSInput_Lines[0] as String);
-            visualizzaPrescritto.pinCode = visualizzaPrescritto.pinCode.Trim();
+            ricettaRichiesta.pinCode = ReplaceString("PinCode=", righe[0] as String);
+            ricettaRichiesta.pinCode = ricettaRichiesta.pinCode.Trim();
 
             // The PIN is encrypted only when its trimmed length is 10. Any
             // other length is sent exactly as read.
-            if (visualizzaPrescritto.pinCode.Length == 10)
+            if (ricettaRichiesta.pinCode.Length == 10)
             {
-                visualizzaPrescritto.pinCode = CriptaOpenSSL(visualizzaPrescritto.pinCode);
+                ricettaRichiesta.pinCode = CriptaOpenSSL(ricettaRichiesta.pinCode);
                 // An empty result from CriptaOpenSSL stops the method without writing an output
                 // file, so a caller sees no response at all.
-                if (visualizzaPrescritto.pinCode == "") { return; }
+                if (ricettaRichiesta.pinCode == "") { return; }
             }
 
-            visualizzaPrescritto.codiceRegioneErogatore = ReplaceString("CodiceRegioneErogatore=", GFileWSInput_Lines[1] as String);
-            visualizzaPrescritto.codiceAslErogatore = ReplaceString("CodiceAslErogatore=", GFileWSInput_Lines[2] as String);
-            visualizzaPrescritto.codiceSsaErogatore = ReplaceString("CodiceSsaErogatore=", GFileWSInput_Lines[3] as String);
+            ricettaRichiesta.codiceRegioneErogatore = ReplaceString("CodiceRegioneErogatore=", righe[1] as String);
+            ricettaRichiesta.codiceAslErogatore = ReplaceString("CodiceAslErogatore=", righe[2] as String);
+            ricettaRichiesta.codiceSsaErogatore = ReplaceString("CodiceSsaErogatore=", righe[3] as String);
             // The password field is always sent empty; nothing from the input file reaches it.
-            visualizzaPrescritto.pwd = "";
-            visualizzaPrescritto.nre = ReplaceString("Nre=", GFileWSInput_Lines[5] as String);
+            ricettaRichiesta.pwd = "";
+            ricettaRichiesta.nre = ReplaceString("Nre=", righe[5] as String);
 
-            visualizzaPrescritto.cfAssistito = ReplaceString("CfAssistito=", GFileWSInput_Lines[6] as String);
-            visualizzaPrescritto.cfAssistito = visualizzaPrescritto.cfAssistito.Trim();
+            ricettaRichiesta.cfAssistito = ReplaceString("CfAssistito=", righe[6] as String);
+            ricettaRichiesta.cfAssistito = ricettaRichiesta.cfAssistito.Trim();
             // Only a 16-character value is encrypted. Shorter or longer tax codes go out
             // unencrypted, as read.
-            if (visualizzaPrescritto.cfAssistito.Length == 16)
+            if (ricettaRichiesta.cfAssistito.Length == 16)
             {
-                visualizzaPrescritto.cfAssistito = CriptaOpenSSL(visualizzaPrescritto.cfAssistito);
+                ricettaRichiesta.cfAssistito = CriptaOpenSSL(ricettaRichiesta.cfAssistito);
                 // Same rule as for the PIN: an empty encryption result ends the method with no
                 // output file.
-                if (visualizzaPrescritto.cfAssistito == "") { return; }
+                if (ricettaRichiesta.cfAssistito == "") { return; }
             }
 
             WsClientFactory factory = new WsClientFactory(GWSTipoChiamata);
-            ricercaErogatorePTClient VisualizzaPrescritto = factory.wsRicettaRicercaErogatoreClient(GUserName, GPassword, GSessionId);
+            ricercaErogatorePTClient ricercaErogatoreClient = factory.wsRicettaRicercaErogatoreClient(GUserName, GPassword, GSessionId);
 
             try
             {
                 // Only timeouts, SOAP faults and communication errors are handled below. Any other
                 // exception leaves the method without writing the output file.
-                VisualizzaRicettaRicevuta ricettaRicevuta = VisualizzaPrescritto.visualizzaRicetta(visualizzaPrescritto);
+                VisualizzaRicettaRicevuta ricettaRicevuta = ricercaErogatoreClient.visualizzaRicetta(ricettaRichiesta);
               
                 // The output is sectioned text. It has a header named by GTipoWS, then
                 // [DETTAGLIOi], [ERRORIi] and [COMUNICAZIONIi] sections. The key names are what
@@ -258,9 +258,9 @@ namespace ConsoleApplication1
                 stampalog = InfoAutore(stampalog);
                 // StreamWriter(path) overwrites an existing file. WriteLine adds one more line
                 // break after the final "\r\n", so the file ends with an empty line.
-                StreamWriter GWrite = new System.IO.StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                GWrite.WriteLine(stampalog);
-                GWrite.Close();
+                StreamWriter scrittore = new System.IO.StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
+                scrittore.WriteLine(stampalog);
+                scrittore.Close();
                 factory.Dispose();
             }
             catch (System.TimeoutException Timex)
@@ -270,9 +270,9 @@ namespace ConsoleApplication1
                 String stampalog = "[BLOCCO]\r\n";
                 stampalog = stampalog + "Messaggio=" + Timex.Message + "\r\n";
                 stampalog = InfoAutore(stampalog);
-                StreamWriter GWrite = new System.IO.StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                GWrite.WriteLine(stampalog);
-                GWrite.Close();
+                StreamWriter scrittore = new System.IO.StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
+                scrittore.WriteLine(stampalog);
+                scrittore.Close();
                 factory.Dispose();
             }
             catch (System.ServiceModel.FaultException WCSEx)
@@ -280,9 +280,9 @@ namespace ConsoleApplication1
                     String stampalog = "[BLOCCO]\r\n";
                     stampalog = stampalog + "Messaggio=" + WCSEx.Message + "\r\n";
                     stampalog = InfoAutore(stampalog);
-                    StreamWriter GWrite = new System.IO.StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                    GWrite.WriteLine(stampalog);
-                    GWrite.Close();
+                    StreamWriter scrittore = new System.IO.StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
+                    scrittore.WriteLine(stampalog);
+                    scrittore.Close();
                     factory.Dispose();
             }
             catch (System.ServiceModel.CommunicationException Comex)
@@ -293,9 +293,9 @@ namespace ConsoleApplication1
                 // output file.
                 stampalog = stampalog + "Messaggio=" + Comex.Message + Comex.StackTrace + "\r\n";
                 stampalog = InfoAutore(stampalog);
-                StreamWriter GWrite = new System.IO.StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                GWrite.WriteLine(stampalog);
-                GWrite.Close();
+                StreamWriter scrittore = new System.IO.StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
+                scrittore.WriteLine(stampalog);
+                scrittore.Close();
                 factory.Dispose();
             }
         }

@@ -164,9 +164,9 @@ namespace ConsoleApplication1
 
         static void ScriviUscita(String testo)
         {
-            StreamWriter GWrite = new System.IO.StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-            GWrite.WriteLine(InfoAutore(testo));
-            GWrite.Close();
+            StreamWriter scrittore = new System.IO.StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
+            scrittore.WriteLine(InfoAutore(testo));
+            scrittore.Close();
         }
 
         // Il valore di una riga "Chiave=valore": la riga senza la chiave.

@@ -118,7 +118,7 @@ namespace ConsoleApplication1
             Richiesta.galDirChiamAltro = ReplaceString("GalDirChiamAltro=", ContenuFileInput[35] as String);
             Richiesta.dataSpedizione = ReplaceString("DataSpedizione=", ContenuFileInput[37] as String);
 
-            List<dettaglioPrescrizioneInvioDiffErogatoType> wsdinvioRichiestaDettaglioPrescrizioneInviiDiffErogato = new List<dettaglioPrescrizioneInvioDiffErogatoType>();
+            List<dettaglioPrescrizioneInvioDiffErogatoType> ElencoDettagli = new List<dettaglioPrescrizioneInvioDiffErogatoType>();
 
             // li marks the start of the current detail block, and every detail field is read at li
             // plus a fixed offset. dispFust5 sits at li + 43, which is the
@@ -202,7 +202,7 @@ namespace ConsoleApplication1
                 InfoPrescrDiff.dispFust3 = ReplaceString("DispFust3=", ContenuFileInput[li + 41] as String);
                 InfoPrescrDiff.dispFust4 = ReplaceString("DispFust4=", ContenuFileInput[li + 42] as String);
                 InfoPrescrDiff.dispFust5 = ReplaceString("DispFust5=", ContenuFileInput[li + 43] as String);
-                wsdinvioRichiestaDettaglioPrescrizioneInviiDiffErogato.Add(InfoPrescrDiff);
+                ElencoDettagli.Add(InfoPrescrDiff);
 
                 // The step must stay equal to the divisor in the loop bound. If one changes
                 // without the other, later blocks are read from the wrong lines or the indexer
@@ -211,7 +211,7 @@ namespace ConsoleApplication1
             }
 
             // An empty list becomes an empty array, never null.
-            Richiesta.ElencoDettagliPrescrInviiDiffErogato = wsdinvioRichiestaDettaglioPrescrizioneInviiDiffErogato.ToArray();
+            Richiesta.ElencoDettagliPrescrInviiDiffErogato = ElencoDettagli.ToArray();
 
             // In each handled branch the factory is disposed only after the output file has been
             // written.
@@ -223,12 +223,12 @@ namespace ConsoleApplication1
                 InvioErogatoDiffRicevuta Risposta = Client.invioErogatoDiff(Richiesta);
                 // The reply is a [GTipoWS] section followed by Key=Value lines separated by CRLF.
                 // The whole text passes through InfoAutore before it is written.
-                String huReturn = "[" + GTipoWS.ToString() + "]\r\n";
-                huReturn += "IdRicetta=" + Risposta.idRicetta + "\r\n";
-                huReturn += "Nre=" + Risposta.nre + "\r\n";
-                huReturn += "DataRicezione=" + Risposta.dataRicezione + "\r\n";
-                huReturn += "CodAutenticazione=" + Risposta.codAutenticazione + "\r\n";
-                huReturn += "CodEsitoInserimento=" + Risposta.codEsitoInserimento + "\r\n";
+                String TestoOutput = "[" + GTipoWS.ToString() + "]\r\n";
+                TestoOutput += "IdRicetta=" + Risposta.idRicetta + "\r\n";
+                TestoOutput += "Nre=" + Risposta.nre + "\r\n";
+                TestoOutput += "DataRicezione=" + Risposta.dataRicezione + "\r\n";
+                TestoOutput += "CodAutenticazione=" + Risposta.codAutenticazione + "\r\n";
+                TestoOutput += "CodEsitoInserimento=" + Risposta.codEsitoInserimento + "\r\n";
                 if (Risposta.ElencoErroriRicette != null)
                 {
                     // Section numbers come from the array index. Null entries are skipped, which
@@ -237,11 +237,11 @@ namespace ConsoleApplication1
                     {
                         if (Risposta.ElencoErroriRicette[i] != null)
                         {
-                            huReturn += "[ERRORI" + i.ToString() + "]\r\n";
-                            huReturn += "CodEsito=" + Risposta.ElencoErroriRicette[i].codEsito + "\r\n";
-                            huReturn += "Esito=" + Risposta.ElencoErroriRicette[i].esito + "\r\n";
-                            huReturn += "ProgrPrescr=" + Risposta.ElencoErroriRicette[i].progPresc + "\r\n";
-                            huReturn += "TipoErrore=" + Risposta.ElencoErroriRicette[i].tipoErrore + "\r\n";
+                            TestoOutput += "[ERRORI" + i.ToString() + "]\r\n";
+                            TestoOutput += "CodEsito=" + Risposta.ElencoErroriRicette[i].codEsito + "\r\n";
+                            TestoOutput += "Esito=" + Risposta.ElencoErroriRicette[i].esito + "\r\n";
+                            TestoOutput += "ProgrPrescr=" + Risposta.ElencoErroriRicette[i].progPresc + "\r\n";
+                            TestoOutput += "TipoErrore=" + Risposta.ElencoErroriRicette[i].tipoErrore + "\r\n";
                         }
                     }
                 }
@@ -252,19 +252,19 @@ namespace ConsoleApplication1
                     {
                         if (Risposta.ElencoComunicazioni[i] != null)
                         {
-                            huReturn += "[COMUNICAZIONI" + i.ToString() + "]\r\n";
-                            huReturn += "Codice=" + Risposta.ElencoComunicazioni[i].codice + "\r\n";
-                            huReturn += "Messaggio=" + Risposta.ElencoComunicazioni[i].messaggio + "\r\n";
+                            TestoOutput += "[COMUNICAZIONI" + i.ToString() + "]\r\n";
+                            TestoOutput += "Codice=" + Risposta.ElencoComunicazioni[i].codice + "\r\n";
+                            TestoOutput += "Messaggio=" + Risposta.ElencoComunicazioni[i].messaggio + "\r\n";
                         }
                     }
                 }
 
-                huReturn = InfoAutore(huReturn);
+                TestoOutput = InfoAutore(TestoOutput);
 
                 // With append off, this overwrites any existing output file, encoded as UTF-8.
                 // WriteLine adds one more line break after the final CRLF.
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
 
@@ -274,12 +274,12 @@ namespace ConsoleApplication1
                 // A timeout writes a [BLOCCO] section to the normal output file in place of the
                 // receipt. Exception types not caught here leave this method without writing any
                 // output.
-                String huReturn = "[BLOCCO]\r\n";
-                huReturn += "Messaggio=" + ex.Message + "\r\n";
-                huReturn = InfoAutore(huReturn);
+                String TestoOutput = "[BLOCCO]\r\n";
+                TestoOutput += "Messaggio=" + ex.Message + "\r\n";
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }
@@ -287,25 +287,25 @@ namespace ConsoleApplication1
             {
                 // FaultException derives from CommunicationException, so this catch has to stay
                 // ahead of the CommunicationException catch or it would never be reached.
-                String huReturn = "[BLOCCO]\r\n";
-                huReturn += "Messaggio=" + ex.Message + "\r\n";
-                huReturn = InfoAutore(huReturn);
+                String TestoOutput = "[BLOCCO]\r\n";
+                TestoOutput += "Messaggio=" + ex.Message + "\r\n";
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }
             catch (CommunicationException ex)
             {
-                String huReturn = "[BLOCCO]\r\n";
+                String TestoOutput = "[BLOCCO]\r\n";
                 // Only this branch appends the stack trace, and it goes directly after the message
                 // with no separator.
-                huReturn += "Messaggio=" + ex.Message + ex.StackTrace + "\r\n";
-                huReturn = InfoAutore(huReturn);
+                TestoOutput += "Messaggio=" + ex.Message + ex.StackTrace + "\r\n";
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }
@@ -383,23 +383,23 @@ namespace ConsoleApplication1
             try
             {
                 wsAnnullaErogatoDiff.AnnullaErogatoDiffRicevuta Risposta = Client.annullaErogatoDiff(Richiesta);
-                String huReturn = "[" + GTipoWS.ToString() + "]\r\n";
-                huReturn += "IdRicetta=" + Risposta.idRicetta + "\r\n";
-                huReturn += "Nre=" + Risposta.nre + "\r\n";
-                huReturn += "DataRicezione=" + Risposta.dataRicezione + "\r\n";
-                huReturn += "CodAutenticazione=" + Risposta.codAutenticazione + "\r\n";
-                huReturn += "CodEsitoAnnullamento=" + Risposta.codEsitoAnnullamento + "\r\n";
+                String TestoOutput = "[" + GTipoWS.ToString() + "]\r\n";
+                TestoOutput += "IdRicetta=" + Risposta.idRicetta + "\r\n";
+                TestoOutput += "Nre=" + Risposta.nre + "\r\n";
+                TestoOutput += "DataRicezione=" + Risposta.dataRicezione + "\r\n";
+                TestoOutput += "CodAutenticazione=" + Risposta.codAutenticazione + "\r\n";
+                TestoOutput += "CodEsitoAnnullamento=" + Risposta.codEsitoAnnullamento + "\r\n";
                 if (Risposta.ElencoErroriRicette != null)
                 {
                     for (Int32 i = 0; i < Risposta.ElencoErroriRicette.GetLength(0); i++)
                     {
                         if (Risposta.ElencoErroriRicette[i] != null)
                         {
-                            huReturn += "[ERRORI" + i.ToString() + "]\r\n";
-                            huReturn += "CodEsito=" + Risposta.ElencoErroriRicette[i].codEsito + "\r\n";
-                            huReturn += "Esito=" + Risposta.ElencoErroriRicette[i].esito + "\r\n";
-                            huReturn += "ProgrPrescr=" + Risposta.ElencoErroriRicette[i].progPresc + "\r\n";
-                            huReturn += "TipoErrore=" + Risposta.ElencoErroriRicette[i].tipoErrore + "\r\n";
+                            TestoOutput += "[ERRORI" + i.ToString() + "]\r\n";
+                            TestoOutput += "CodEsito=" + Risposta.ElencoErroriRicette[i].codEsito + "\r\n";
+                            TestoOutput += "Esito=" + Risposta.ElencoErroriRicette[i].esito + "\r\n";
+                            TestoOutput += "ProgrPrescr=" + Risposta.ElencoErroriRicette[i].progPresc + "\r\n";
+                            TestoOutput += "TipoErrore=" + Risposta.ElencoErroriRicette[i].tipoErrore + "\r\n";
                         }
                     }
                 }
@@ -410,28 +410,28 @@ namespace ConsoleApplication1
                     {
                         if (Risposta.ElencoComunicazioni[i] != null)
                         {
-                            huReturn += "[COMUNICAZIONI" + i.ToString() + "]\r\n";
-                            huReturn += "Codice=" + Risposta.ElencoComunicazioni[i].codice + "\r\n";
-                            huReturn += "Messaggio=" + Risposta.ElencoComunicazioni[i].messaggio + "\r\n";
+                            TestoOutput += "[COMUNICAZIONI" + i.ToString() + "]\r\n";
+                            TestoOutput += "Codice=" + Risposta.ElencoComunicazioni[i].codice + "\r\n";
+                            TestoOutput += "Messaggio=" + Risposta.ElencoComunicazioni[i].messaggio + "\r\n";
                         }
                     }
                 }
 
-                huReturn = InfoAutore(huReturn);
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }
             catch (TimeoutException ex)
             {
-                String huReturn = "[BLOCCO]\r\n";
-                huReturn += "Messaggio=" + ex.Message + "\r\n";
-                huReturn = InfoAutore(huReturn);
+                String TestoOutput = "[BLOCCO]\r\n";
+                TestoOutput += "Messaggio=" + ex.Message + "\r\n";
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }
@@ -439,23 +439,23 @@ namespace ConsoleApplication1
             {
                 // FaultException derives from CommunicationException, so this catch has to come
                 // before the CommunicationException one.
-                String huReturn = "[BLOCCO]\r\n";
-                huReturn += "Messaggio=" + ex.Message + "\r\n";
-                huReturn = InfoAutore(huReturn);
+                String TestoOutput = "[BLOCCO]\r\n";
+                TestoOutput += "Messaggio=" + ex.Message + "\r\n";
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }
             catch (CommunicationException ex)
             {
-                String huReturn = "[BLOCCO]\r\n";
-                huReturn += "Messaggio=" + ex.Message + ex.StackTrace + "\r\n";
-                huReturn = InfoAutore(huReturn);
+                String TestoOutput = "[BLOCCO]\r\n";
+                TestoOutput += "Messaggio=" + ex.Message + ex.StackTrace + "\r\n";
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }
@@ -530,19 +530,19 @@ namespace ConsoleApplication1
             try
             {
                 wsSospendiErogato.SospendiErogatoRicevuta Risposta = Client.sospendiErogato(Richiesta);
-                String huReturn = "[" + GTipoWS.ToString() + "]\r\n";
-                huReturn += "CodEsitoSospensione=" + Risposta.codEsitoSospensione + "\r\n";
+                String TestoOutput = "[" + GTipoWS.ToString() + "]\r\n";
+                TestoOutput += "CodEsitoSospensione=" + Risposta.codEsitoSospensione + "\r\n";
                 if (Risposta.ElencoErroriRicette != null)
                 {
                     for (Int32 i = 0; i < Risposta.ElencoErroriRicette.GetLength(0); i++)
                     {
                         if (Risposta.ElencoErroriRicette[i] != null)
                         {
-                            huReturn += "[ERRORI" + i.ToString() + "]\r\n";
-                            huReturn += "CodEsito=" + Risposta.ElencoErroriRicette[i].codEsito + "\r\n";
-                            huReturn += "Esito=" + Risposta.ElencoErroriRicette[i].esito + "\r\n";
-                            huReturn += "ProgrPrescr=" + Risposta.ElencoErroriRicette[i].progPresc + "\r\n";
-                            huReturn += "TipoErrore=" + Risposta.ElencoErroriRicette[i].tipoErrore + "\r\n";
+                            TestoOutput += "[ERRORI" + i.ToString() + "]\r\n";
+                            TestoOutput += "CodEsito=" + Risposta.ElencoErroriRicette[i].codEsito + "\r\n";
+                            TestoOutput += "Esito=" + Risposta.ElencoErroriRicette[i].esito + "\r\n";
+                            TestoOutput += "ProgrPrescr=" + Risposta.ElencoErroriRicette[i].progPresc + "\r\n";
+                            TestoOutput += "TipoErrore=" + Risposta.ElencoErroriRicette[i].tipoErrore + "\r\n";
                         }
                     }
                 }
@@ -553,28 +553,28 @@ namespace ConsoleApplication1
                     {
                         if (Risposta.ElencoComunicazioni[i] != null)
                         {
-                            huReturn += "[COMUNICAZIONI" + i.ToString() + "]\r\n";
-                            huReturn += "Codice=" + Risposta.ElencoComunicazioni[i].codice + "\r\n";
-                            huReturn += "Messaggio=" + Risposta.ElencoComunicazioni[i].messaggio + "\r\n";
+                            TestoOutput += "[COMUNICAZIONI" + i.ToString() + "]\r\n";
+                            TestoOutput += "Codice=" + Risposta.ElencoComunicazioni[i].codice + "\r\n";
+                            TestoOutput += "Messaggio=" + Risposta.ElencoComunicazioni[i].messaggio + "\r\n";
                         }
                     }
                 }
 
-                huReturn = InfoAutore(huReturn);
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }
             catch (TimeoutException ex)
             {
-                String huReturn = "[BLOCCO]\r\n";
-                huReturn += "Messaggio=" + ex.Message + "\r\n";
-                huReturn = InfoAutore(huReturn);
+                String TestoOutput = "[BLOCCO]\r\n";
+                TestoOutput += "Messaggio=" + ex.Message + "\r\n";
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }
@@ -582,23 +582,23 @@ namespace ConsoleApplication1
             {
                 // This catch must precede the CommunicationException catch, because FaultException
                 // is a subtype of it.
-                String huReturn = "[BLOCCO]\r\n";
-                huReturn += "Messaggio=" + ex.Message + "\r\n";
-                huReturn = InfoAutore(huReturn);
+                String TestoOutput = "[BLOCCO]\r\n";
+                TestoOutput += "Messaggio=" + ex.Message + "\r\n";
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }
             catch (CommunicationException ex)
             {
-                String huReturn = "[BLOCCO]\r\n";
-                huReturn += "Messaggio=" + ex.Message + ex.StackTrace + "\r\n";
-                huReturn = InfoAutore(huReturn);
+                String TestoOutput = "[BLOCCO]\r\n";
+                TestoOutput += "Messaggio=" + ex.Message + ex.StackTrace + "\r\n";
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }
@@ -656,14 +656,14 @@ namespace ConsoleApplication1
             try
             {
                 wsReportErogatoMensile.ReportErogatoMensileRicevuta Risposta = Client.reportErogatoMensile(Richiesta);
-                String huReturn = "[" + GTipoWS.ToString() + "]\r\n";
-                huReturn += "CodEsitoVisualizzazione=" + Risposta.codEsitoVisualizzazione + "\r\n";
+                String TestoOutput = "[" + GTipoWS.ToString() + "]\r\n";
+                TestoOutput += "CodEsitoVisualizzazione=" + Risposta.codEsitoVisualizzazione + "\r\n";
                 // The archive path is reported before the archive is written. FileMode.Create
                 // overwrites the previous FileCsv.zip on every run. A reply without an archive
                 // (an error outcome) writes neither the path nor the file.
                 if (Risposta.fileCSV != null)
                 {
-                    huReturn += "FileCSV=" + GPathFile + "\\FileCsv.zip\r\n";
+                    TestoOutput += "FileCSV=" + GPathFile + "\\FileCsv.zip\r\n";
                     using (BinaryWriter binWriter = new BinaryWriter(File.Open(GPathFile + "\\FileCsv.zip", FileMode.Create)))
                     {
                         // Write(byte[]) stores the raw bytes with no length prefix, so the file holds
@@ -679,11 +679,11 @@ namespace ConsoleApplication1
                     {
                         if (Risposta.ElencoErroriRicette[i] != null)
                         {
-                            huReturn += "[ERRORI" + i.ToString() + "]\r\n";
-                            huReturn += "CodEsito=" + Risposta.ElencoErroriRicette[i].codEsito + "\r\n";
-                            huReturn += "Esito=" + Risposta.ElencoErroriRicette[i].esito + "\r\n";
-                            huReturn += "ProgrPrescr=" + Risposta.ElencoErroriRicette[i].progPresc + "\r\n";
-                            huReturn += "TipoErrore=" + Risposta.ElencoErroriRicette[i].tipoErrore + "\r\n";
+                            TestoOutput += "[ERRORI" + i.ToString() + "]\r\n";
+                            TestoOutput += "CodEsito=" + Risposta.ElencoErroriRicette[i].codEsito + "\r\n";
+                            TestoOutput += "Esito=" + Risposta.ElencoErroriRicette[i].esito + "\r\n";
+                            TestoOutput += "ProgrPrescr=" + Risposta.ElencoErroriRicette[i].progPresc + "\r\n";
+                            TestoOutput += "TipoErrore=" + Risposta.ElencoErroriRicette[i].tipoErrore + "\r\n";
                         }
                     }
                 }
@@ -694,28 +694,28 @@ namespace ConsoleApplication1
                     {
                         if (Risposta.ElencoComunicazioni[i] != null)
                         {
-                            huReturn += "[COMUNICAZIONI" + i.ToString() + "]\r\n";
-                            huReturn += "Codice=" + Risposta.ElencoComunicazioni[i].codice + "\r\n";
-                            huReturn += "Messaggio=" + Risposta.ElencoComunicazioni[i].messaggio + "\r\n";
+                            TestoOutput += "[COMUNICAZIONI" + i.ToString() + "]\r\n";
+                            TestoOutput += "Codice=" + Risposta.ElencoComunicazioni[i].codice + "\r\n";
+                            TestoOutput += "Messaggio=" + Risposta.ElencoComunicazioni[i].messaggio + "\r\n";
                         }
                     }
                 }
 
-                huReturn = InfoAutore(huReturn);
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }
             catch (TimeoutException ex)
             {
-                String huReturn = "[BLOCCO]\r\n";
-                huReturn += "Messaggio=" + ex.Message + "\r\n";
-                huReturn = InfoAutore(huReturn);
+                String TestoOutput = "[BLOCCO]\r\n";
+                TestoOutput += "Messaggio=" + ex.Message + "\r\n";
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }
@@ -723,25 +723,25 @@ namespace ConsoleApplication1
             {
                 // FaultException derives from CommunicationException, so this catch has to stay
                 // above the CommunicationException one.
-                String huReturn = "[BLOCCO]\r\n";
-                huReturn += "Messaggio=" + ex.Message + "\r\n";
-                huReturn = InfoAutore(huReturn);
+                String TestoOutput = "[BLOCCO]\r\n";
+                TestoOutput += "Messaggio=" + ex.Message + "\r\n";
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }
             catch (CommunicationException ex)
             {
-                String huReturn = "[BLOCCO]\r\n";
+                String TestoOutput = "[BLOCCO]\r\n";
                 // Only communication failures include the stack trace, appended right after the
                 // message.
-                huReturn += "Messaggio=" + ex.Message + ex.StackTrace + "\r\n";
-                huReturn = InfoAutore(huReturn);
+                TestoOutput += "Messaggio=" + ex.Message + ex.StackTrace + "\r\n";
+                TestoOutput = InfoAutore(TestoOutput);
 
                 StreamWriter FileOutput = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
-                FileOutput.WriteLine(huReturn);
+                FileOutput.WriteLine(TestoOutput);
                 FileOutput.Close();
                 ClientFactory.Dispose();
             }

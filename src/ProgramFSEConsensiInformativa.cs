@@ -92,9 +92,9 @@ namespace ConsoleApplication1
             ConsensiRichiesta.ListaConsensi = ListaConsensi;
 
             WsClientFactory ws = new WsClientFactory(GWSTipoChiamata);
-            comunicazioneConsensiPT FSEComunicazioneConsensi = ws.wsFSEComunicazioneConsensiClient(
+            comunicazioneConsensiPT ConsensiClient = ws.wsFSEComunicazioneConsensiClient(
                 GUserName, GPassword, GFSENumeroDiSerieCNS, GFSEPinCNS, GSessionId);
-            if (FSEComunicazioneConsensi == null)
+            if (ConsensiClient == null)
             {
                 string OutFile = "[BLOCCO]\r\n";
                 OutFile += "Messaggio=La chiave privata del certificato non e' valida o il certificato non e' presente\r\n";
@@ -106,7 +106,7 @@ namespace ConsoleApplication1
             }
             try
             {
-                ComunicazioneConsensiRicevuta ConsensiRicevuta = FSEComunicazioneConsensi.comunicazioneConsensi(ConsensiRichiesta);
+                ComunicazioneConsensiRicevuta ConsensiRicevuta = ConsensiClient.comunicazioneConsensi(ConsensiRichiesta);
                 string OutFile = "[" + GTipoWS.ToString() + "]\r\n";
                 OutFile = OutFile + "Esito=" + ConsensiRicevuta.Esito + "\r\n";
                 if (ConsensiRicevuta.Esito == "0000")
@@ -266,9 +266,9 @@ namespace ConsoleApplication1
             }
 
             WsClientFactory ws = new WsClientFactory(GWSTipoChiamata);
-            comunicazioneInformativaPT FSEComunicazioneInformativa = ws.wsFSEComunicazioneInformativaClient(
+            comunicazioneInformativaPT InformativaClient = ws.wsFSEComunicazioneInformativaClient(
                 GUserName, GPassword, GFSENumeroDiSerieCNS, GFSEPinCNS, GSessionId);
-            if (FSEComunicazioneInformativa == null)
+            if (InformativaClient == null)
             {
                 string OutFile = "[BLOCCO]\r\n";
                 OutFile += "Messaggio=La chiave privata del certificato non e' valida o il certificato non e' presente\r\n";
@@ -280,7 +280,7 @@ namespace ConsoleApplication1
             }
             try
             {
-                ComunicazioneInformativaRicevuta InformativaRicevuta = FSEComunicazioneInformativa.comunicazioneInformativa(InformativaRichiesta);
+                ComunicazioneInformativaRicevuta InformativaRicevuta = InformativaClient.comunicazioneInformativa(InformativaRichiesta);
                 string OutFile = "[" + GTipoWS.ToString() + "]\r\n";
                 OutFile = OutFile + "Esito=" + InformativaRicevuta.Esito + "\r\n";
                 if (InformativaRicevuta.Esito == "0000")
@@ -383,9 +383,9 @@ namespace ConsoleApplication1
             RecuperoRichiesta.IdentificativoInformativa = ReplaceString("IdentificativoInformativa=", InputFile[8] as string);
 
             WsClientFactory ws = new WsClientFactory(GWSTipoChiamata);
-            recuperoInformativaPT FSERecuperoInformativa = ws.wsFSERecuperoInformativaClient(
+            recuperoInformativaPT RecuperoClient = ws.wsFSERecuperoInformativaClient(
                 GUserName, GPassword, GFSENumeroDiSerieCNS, GFSEPinCNS, GSessionId);
-            if (FSERecuperoInformativa == null)
+            if (RecuperoClient == null)
             {
                 string OutFile = "[BLOCCO]\r\n";
                 OutFile += "Messaggio=La chiave privata del certificato non e' valida o il certificato non e' presente\r\n";
@@ -397,7 +397,7 @@ namespace ConsoleApplication1
             }
             try
             {
-                RecuperoInformativaRicevuta RecuperoRicevuta = FSERecuperoInformativa.recuperoInformativa(RecuperoRichiesta);
+                RecuperoInformativaRicevuta RecuperoRicevuta = RecuperoClient.recuperoInformativa(RecuperoRichiesta);
                 string OutFile = "[" + GTipoWS.ToString() + "]\r\n";
                 OutFile = OutFile + "Esito=" + RecuperoRicevuta.Esito + "\r\n";
                 if (RecuperoRicevuta.Esito == "0000")

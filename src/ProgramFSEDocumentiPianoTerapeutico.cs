@@ -27,7 +27,7 @@ namespace ConsoleApplication1
             // file at all, the indexer throws ArgumentOutOfRangeException before any output is
             // written.
             System.Collections.ArrayList wsRequest = new System.Collections.ArrayList();
-            string look = "";
+            string estensione = "";
 
             if (System.IO.File.Exists(GPathFile + "\\" + GFileNameWSInput))
             {
@@ -98,15 +98,15 @@ namespace ConsoleApplication1
             if (ReplaceString("VersioneApplicativoRichiedente=", wsRequest[18] as string) != "")
                 docRichiesta.VersioneApplicativoRichiedente = ReplaceString("VersioneApplicativoRichiedente=", wsRequest[18] as string);
 
-            WsLib.WsClientFactory clientPaziente = new WsLib.WsClientFactory(GWSTipoChiamata);
+            WsLib.WsClientFactory factory = new WsLib.WsClientFactory(GWSTipoChiamata);
 
-            WsLib.wsFSERecuperoDocumento.recuperoDocumentoPTClient proxyPaziente;
+            WsLib.wsFSERecuperoDocumento.recuperoDocumentoPTClient proxy;
 
-            proxyPaziente = clientPaziente.wsFSERecuperoDocumentoClient(GUserName, GPassword, GFSENumeroDiSerieCNS, GFSEPinCNS, GSessionId);
+            proxy = factory.wsFSERecuperoDocumentoClient(GUserName, GPassword, GFSENumeroDiSerieCNS, GFSEPinCNS, GSessionId);
             // A null proxy is reported as a missing certificate or an invalid private key. The
             // message is written as a [BLOCCO] section, the same shape the catch blocks use, so
             // every blocking failure reaches the caller in one format.
-            if (proxyPaziente == null)
+            if (proxy == null)
             {
                 string text;
                 text = "[BLOCCO]" + "\r\n";
@@ -121,7 +121,7 @@ namespace ConsoleApplication1
             }
             try
             {
-                WsLib.wsFSERecuperoDocumento.RecuperoDocumentoRicevuta docRicevuta = proxyPaziente.recuperoDocumento(docRichiesta);
+                WsLib.wsFSERecuperoDocumento.RecuperoDocumentoRicevuta docRicevuta = proxy.recuperoDocumento(docRichiesta);
 
                 string text;
                 // The output is INI-like: a section header in brackets, followed by Key=Value
@@ -143,19 +143,19 @@ namespace ConsoleApplication1
                     // Any MIME type other than CDA R2 XML, including an empty or unknown one, is
                     // saved with the .Pdf extension.
                     if (docRicevuta.TipoMime != "text/x-cda-r2+xml")
-                        look = ".Pdf";
+                        estensione = ".Pdf";
                     else
-                        look = ".Xml";
+                        estensione = ".Xml";
 
                     // FileMode.Create truncates an existing file, so each successful call replaces
                     // the RefertoFSE file with the same extension. One that cannot be written (still
                     // open) leaves the FileReferto line out.
                     try
                     {
-                        BinaryWriter writer = new BinaryWriter(File.Open(GPathFile + "\\RefertoFSE" + look, FileMode.Create));
+                        BinaryWriter writer = new BinaryWriter(File.Open(GPathFile + "\\RefertoFSE" + estensione, FileMode.Create));
                         writer.Write(docRicevuta.Documento);
                         writer.Close();
-                        text = text + "FileReferto=" + GPathFile + "\\RefertoFSE" + look + "\r\n";
+                        text = text + "FileReferto=" + GPathFile + "\\RefertoFSE" + estensione + "\r\n";
                     }
                     catch (IOException)
                     {
@@ -198,7 +198,7 @@ namespace ConsoleApplication1
                 wsResult.WriteLine(text);
                 wsResult.Close();
 
-                clientPaziente.Dispose();
+                factory.Dispose();
                 return;
             }
             catch (System.TimeoutException e)
@@ -213,7 +213,7 @@ namespace ConsoleApplication1
                 wsResult.WriteLine(text);
                 wsResult.Close();
 
-                clientPaziente.Dispose();
+                factory.Dispose();
                 return;
             }
             catch (System.ServiceModel.FaultException e)
@@ -228,7 +228,7 @@ namespace ConsoleApplication1
                 wsResult.WriteLine(text);
                 wsResult.Close();
 
-                clientPaziente.Dispose();
+                factory.Dispose();
                 return;
             }
             catch (System.ServiceModel.CommunicationException e)
@@ -245,7 +245,7 @@ namespace ConsoleApplication1
                 wsResult.WriteLine(text);
                 wsResult.Close();
 
-                clientPaziente.Dispose();
+                factory.Dispose();
                 return;
             }
         }
@@ -367,12 +367,12 @@ namespace ConsoleApplication1
             if (ReplaceString("TipologiaDocumentoAlto=", wsRequest[23] as string) != "")
                 docRichiesta.TipologiaDocumentoAlto = ReplaceString("TipologiaDocumentoAlto=", wsRequest[23] as string);
 
-            WsLib.WsClientFactory clientPaziente = new WsLib.WsClientFactory(GWSTipoChiamata);
+            WsLib.WsClientFactory factory = new WsLib.WsClientFactory(GWSTipoChiamata);
 
-            WsLib.wsFSERicercaDocumenti.ricercaDocumentiPTClient proxyPaziente;
+            WsLib.wsFSERicercaDocumenti.ricercaDocumentiPTClient proxy;
 
-            proxyPaziente = clientPaziente.wsFSERicercaDocumentiClient(GUserName, GPassword, GFSENumeroDiSerieCNS, GFSEPinCNS, GSessionId);
-            if (proxyPaziente == null)
+            proxy = factory.wsFSERicercaDocumentiClient(GUserName, GPassword, GFSENumeroDiSerieCNS, GFSEPinCNS, GSessionId);
+            if (proxy == null)
             {
                 string text;
 
@@ -388,7 +388,7 @@ namespace ConsoleApplication1
             }
             try
             {
-                WsLib.wsFSERicercaDocumenti.RicercaDocumentiRicevuta docRicevuta = proxyPaziente.ricercaDocumenti(docRichiesta);
+                WsLib.wsFSERicercaDocumenti.RicercaDocumentiRicevuta docRicevuta = proxy.ricercaDocumenti(docRichiesta);
 
                 string text;
                 text = "[" + GTipoWS.ToString() + "]" + "\r\n";
@@ -485,7 +485,7 @@ namespace ConsoleApplication1
                 wsResult.WriteLine(text);
                 wsResult.Close();
 
-                clientPaziente.Dispose();
+                factory.Dispose();
                 return;
             }
             catch (System.TimeoutException e)
@@ -500,7 +500,7 @@ namespace ConsoleApplication1
                 wsResult.WriteLine(text);
                 wsResult.Close();
 
-                clientPaziente.Dispose();
+                factory.Dispose();
                 return;
             }
             catch (System.ServiceModel.FaultException e)
@@ -515,7 +515,7 @@ namespace ConsoleApplication1
                 wsResult.WriteLine(text);
                 wsResult.Close();
 
-                clientPaziente.Dispose();
+                factory.Dispose();
                 return;
             }
             catch (System.ServiceModel.CommunicationException e)
@@ -530,7 +530,7 @@ namespace ConsoleApplication1
                 wsResult.WriteLine(text);
                 wsResult.Close();
 
-                clientPaziente.Dispose();
+                factory.Dispose();
                 return;
             }
         }
@@ -603,15 +603,15 @@ namespace ConsoleApplication1
             docRichiesta.OpzioniRequest = new WsLib.wsVisualizzazionePianoTerapeuticoAifa.opzioniType[1];
             docRichiesta.OpzioniRequest[0] = Opzioni;
 
-            WsLib.WsClientFactory clientPaziente = new WsLib.WsClientFactory(GWSTipoChiamata);
+            WsLib.WsClientFactory factory = new WsLib.WsClientFactory(GWSTipoChiamata);
 
-            WsLib.wsVisualizzazionePianoTerapeuticoAifa.visualizzazionePianoTerapeuticoAifaPTClient proxyPaziente;
+            WsLib.wsVisualizzazionePianoTerapeuticoAifa.visualizzazionePianoTerapeuticoAifaPTClient proxy;
 
             // Unlike the FSE calls, this factory call takes no CNS serial number or PIN.
-            proxyPaziente = clientPaziente.wsVisualizzazionePianoTerapeuticoAifaClient(GUserName, GPassword, GSessionId);
+            proxy = factory.wsVisualizzazionePianoTerapeuticoAifaClient(GUserName, GPassword, GSessionId);
             try
             {
-                WsLib.wsVisualizzazionePianoTerapeuticoAifa.VisualizzazionePianoTerapeuticoAifaRicevuta docRicevuta = proxyPaziente.visualizzazionePianoTerapeuticoAifa(docRichiesta);
+                WsLib.wsVisualizzazionePianoTerapeuticoAifa.VisualizzazionePianoTerapeuticoAifaRicevuta docRicevuta = proxy.visualizzazionePianoTerapeuticoAifa(docRichiesta);
 
                 string text;
                 text = "[" + GTipoWS.ToString() + "]" + "\r\n";
@@ -666,7 +666,7 @@ namespace ConsoleApplication1
                 wsResult.WriteLine(text);
                 wsResult.Close();
 
-                clientPaziente.Dispose();
+                factory.Dispose();
                 return;
             }
             catch (System.TimeoutException e)
@@ -681,7 +681,7 @@ namespace ConsoleApplication1
                 wsResult.WriteLine(text);
                 wsResult.Close();
 
-                clientPaziente.Dispose();
+                factory.Dispose();
                 return;
             }
             catch (System.ServiceModel.FaultException e)
@@ -696,7 +696,7 @@ namespace ConsoleApplication1
                 wsResult.WriteLine(text);
                 wsResult.Close();
 
-                clientPaziente.Dispose();
+                factory.Dispose();
                 return;
             }
             catch (System.ServiceModel.CommunicationException e)
@@ -711,7 +711,7 @@ namespace ConsoleApplication1
                 wsResult.WriteLine(text);
                 wsResult.Close();
 
-                clientPaziente.Dispose();
+                factory.Dispose();
                 return;
             }
         }

@@ -25,9 +25,9 @@ namespace ConsoleApplication1
 			// Holds the input file's lines in file order. Each field below is read from a fixed
 			// line position, so the file must keep that layout.
 			ArrayList stringhe = new ArrayList();
-			string strStato;
-			int lunNomeStr = 0;
-			int lunMoltStr = 0;
+			string nomeFile;
+			int numeroDescrizioni = 0;
+			int numeroRiferimenti = 0;
 			string specStr;
 
 			// These settings are process-wide. They apply to every later HTTPS connection in this
@@ -268,10 +268,10 @@ namespace ConsoleApplication1
 			for (int i = 0 ; i<5 ; i++){
 			if (ReplaceString("RiferimentoDocPrescr=", stringhe[i+46] as string) != "")
 			{
-				lunMoltStr = lunMoltStr + 1;
+				numeroRiferimenti = numeroRiferimenti + 1;
 			}
 			}
-			metadato.RiferimentoDocPrescr = new string[lunMoltStr];
+			metadato.RiferimentoDocPrescr = new string[numeroRiferimenti];
 			// Second pass: copy the filled lines of the whole block, in file order, one after the
 			// other into the array.
 			int riempiti = 0;
@@ -309,10 +309,10 @@ namespace ConsoleApplication1
 			for (int i = 0 ; i<5 ; i++){
 			if (ReplaceString("Descrizione=", stringhe[i+57] as string) != "")
 			{
-				lunNomeStr = lunNomeStr + 1;
+				numeroDescrizioni = numeroDescrizioni + 1;
 			}
 			}
-			metadato.Descrizione = new string[lunNomeStr];
+			metadato.Descrizione = new string[numeroDescrizioni];
 			riempiti = 0;
 			for (int i = 0 ; i<5 ; i++){
 			if (ReplaceString("Descrizione=", stringhe[i+57] as string) != "")
@@ -378,21 +378,21 @@ namespace ConsoleApplication1
 			      }
 
 			// Carica il documento di cui fare l'invio
-			strStato = ReplaceString("NomeFileXML=", stringhe[70] as string);
+			nomeFile = ReplaceString("NomeFileXML=", stringhe[70] as string);
 			// A name with no backslash is treated as relative to GPathFile. A name containing one
 			// is used as given.
-			if (strStato.IndexOf("\\") == -1)
+			if (nomeFile.IndexOf("\\") == -1)
 			{
-				strStato = GPathFile + "\\" + ReplaceString("NomeFileXML=", stringhe[70] as string);
+				nomeFile = GPathFile + "\\" + ReplaceString("NomeFileXML=", stringhe[70] as string);
 			}
 			// A missing document file is reported as a [BLOCCO] section and stops the method
 			// before any service call.
-			if (!File.Exists(strStato))
+			if (!File.Exists(nomeFile))
 			{
 				// Every StreamWriter on the output path overwrites that file, so the output always
 				// holds the outcome of the last run only.
 				string msg2 = "[BLOCCO]\r\n";
-				msg2 = msg2 + "Messaggio=Il file contenente il referto da inviare (" + strStato + ") è inesistente\r\n";
+				msg2 = msg2 + "Messaggio=Il file contenente il referto da inviare (" + nomeFile + ") è inesistente\r\n";
 				msg2 = InfoAutore(msg2);
 				StreamWriter writeSub2 = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
 				writeSub2.WriteLine(msg2);
@@ -403,7 +403,7 @@ namespace ConsoleApplication1
 			{
 				// The whole document is loaded into memory and sent as the request body. A read
 				// failure is reported like a missing file.
-				comunicazioneMetadatiRichiesta.documento = File.ReadAllBytes(strStato);
+				comunicazioneMetadatiRichiesta.documento = File.ReadAllBytes(nomeFile);
 			}
 			catch (Exception exc)
 			{
@@ -416,8 +416,8 @@ namespace ConsoleApplication1
 				return;
 			}
 			
-			WsClientFactory WsLibObject = new WsClientFactory(GWSTipoChiamata);
-			comunicazioneMetadatiPTClient soapClient = WsLibObject.wsFSEComunicazioneMetadatiClient(GUserName, GPassword, GFSENumeroDiSerieCNS, GFSEPinCNS, GSessionId);
+			WsClientFactory factory = new WsClientFactory(GWSTipoChiamata);
+			comunicazioneMetadatiPTClient soapClient = factory.wsFSEComunicazioneMetadatiClient(GUserName, GPassword, GFSENumeroDiSerieCNS, GFSEPinCNS, GSessionId);
 			// A null client means the factory could not build one, which the message ties to the
 			// certificate or its private key. Nothing is sent in that case.
 			if (soapClient == null)
@@ -497,7 +497,7 @@ namespace ConsoleApplication1
 				StreamWriter writeSub = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
 				writeSub.WriteLine(msg);
 				writeSub.Close();
-				WsLibObject.Dispose();
+				factory.Dispose();
 			}
 			catch (TimeoutException exc)
 			{
@@ -507,7 +507,7 @@ namespace ConsoleApplication1
 				StreamWriter writeSub2 = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
 				writeSub2.WriteLine(msg2);
 				writeSub2.Close();
-				WsLibObject.Dispose();
+				factory.Dispose();
 			}
 			catch (FaultException exc)
 			{
@@ -517,7 +517,7 @@ namespace ConsoleApplication1
 				StreamWriter writeSub2 = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
 				writeSub2.WriteLine(msg2);
 				writeSub2.Close();
-				WsLibObject.Dispose();
+				factory.Dispose();
 			}
 			catch (CommunicationException exc)
 			{
@@ -527,7 +527,7 @@ namespace ConsoleApplication1
 				StreamWriter writeSub2 = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
 				writeSub2.WriteLine(msg2);
 				writeSub2.Close();
-				WsLibObject.Dispose();
+				factory.Dispose();
 			}
 }
 		#endregion
@@ -614,8 +614,8 @@ namespace ConsoleApplication1
 				cancellazioneMetadatiRichiesta.VersioneApplicativoRichiedente = ReplaceString("VersioneApplicativoRichiedente=", stringhe[15] as string);
 			}
 
-			WsClientFactory WsLibObject = new WsClientFactory(GWSTipoChiamata);
-			WsLib.wsFSECancellazioneMetadati.cancellazioneMetadatiPTClient soapClient = WsLibObject.wsFSECancellazioneMetadatiClient(GUserName, GPassword, GFSENumeroDiSerieCNS, GFSEPinCNS, GSessionId);
+			WsClientFactory factory = new WsClientFactory(GWSTipoChiamata);
+			WsLib.wsFSECancellazioneMetadati.cancellazioneMetadatiPTClient soapClient = factory.wsFSECancellazioneMetadatiClient(GUserName, GPassword, GFSENumeroDiSerieCNS, GFSEPinCNS, GSessionId);
 			if (soapClient == null)
 			{
 				string msg2 = "[BLOCCO]\r\n";
@@ -667,7 +667,7 @@ namespace ConsoleApplication1
 				StreamWriter writeSub = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
 				writeSub.WriteLine(msg);
 				writeSub.Close();
-				WsLibObject.Dispose();
+				factory.Dispose();
 			}
 			catch (TimeoutException exc)
 			{
@@ -677,7 +677,7 @@ namespace ConsoleApplication1
 				StreamWriter writeSub2 = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
 				writeSub2.WriteLine(msg2);
 				writeSub2.Close();
-				WsLibObject.Dispose();
+				factory.Dispose();
 			}
 			catch (FaultException exc)
 			{
@@ -687,7 +687,7 @@ namespace ConsoleApplication1
 				StreamWriter writeSub2 = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
 				writeSub2.WriteLine(msg2);
 				writeSub2.Close();
-				WsLibObject.Dispose();
+				factory.Dispose();
 			}
 			catch (CommunicationException exc)
 			{
@@ -697,7 +697,7 @@ namespace ConsoleApplication1
 				StreamWriter writeSub2 = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
 				writeSub2.WriteLine(msg2);
 				writeSub2.Close();
-				WsLibObject.Dispose();
+				factory.Dispose();
 			}
 		}
 		#endregion

@@ -98,56 +98,56 @@ namespace ConsoleApplication1
             int i = 18;
             for (int c = 0; c < (lis.Count-19) / 32; c++)
             {
-                WsLib.wsInvioErogato.dettaglioPrescrizioneInvioErogatoType ier = new WsLib.wsInvioErogato.dettaglioPrescrizioneInvioErogatoType();
+                WsLib.wsInvioErogato.dettaglioPrescrizioneInvioErogatoType dettaglio = new WsLib.wsInvioErogato.dettaglioPrescrizioneInvioErogatoType();
                 if (!GWSTipoServizio)
                 {
-                    ier.descrTestoLiberoNote = ReplaceString("DescrTestoLiberoNote=", lis[i+3] as string);
-                    ier.codBranca = ReplaceString("CodBranca=", lis[i+10] as string);
-                    ier.prezzoRimborso = ReplaceString("PrezzoRimborso=", lis[i+18] as string);
-                    ier.codPresidio = ReplaceString("CodPresidio=", lis[i+24] as string);
-                    ier.codReparto = ReplaceString("CodReparto=", lis[i+25] as string);
-                    ier.codCatalogoPrescr = ReplaceString("CodCatalogoPrescr=", lis[i + 26] as string);
+                    dettaglio.descrTestoLiberoNote = ReplaceString("DescrTestoLiberoNote=", lis[i+3] as string);
+                    dettaglio.codBranca = ReplaceString("CodBranca=", lis[i+10] as string);
+                    dettaglio.prezzoRimborso = ReplaceString("PrezzoRimborso=", lis[i+18] as string);
+                    dettaglio.codPresidio = ReplaceString("CodPresidio=", lis[i+24] as string);
+                    dettaglio.codReparto = ReplaceString("CodReparto=", lis[i+25] as string);
+                    dettaglio.codCatalogoPrescr = ReplaceString("CodCatalogoPrescr=", lis[i + 26] as string);
                     // Catalogue and product codes are trimmed, while descriptive fields keep their
                     // spacing.
-                    ier.codCatalogoPrescr = ier.codCatalogoPrescr.Trim();
-                    ier.codCatalogoErog = ReplaceString("CodCatalogoErog=", lis[i + 27] as string);
-                    ier.codCatalogoErog = ier.codCatalogoErog.Trim();
+                    dettaglio.codCatalogoPrescr = dettaglio.codCatalogoPrescr.Trim();
+                    dettaglio.codCatalogoErog = ReplaceString("CodCatalogoErog=", lis[i + 27] as string);
+                    dettaglio.codCatalogoErog = dettaglio.codCatalogoErog.Trim();
                     // These two properties are set only when the input value is not empty.
                     // Otherwise they keep their default instead of receiving an empty string.
                     if (ReplaceString("GaranziaTempiMax=", lis[i + 28] as string) != "")
-                        ier.garanziaTempiMax = ReplaceString("GaranziaTempiMax=", lis[i + 28] as string);
+                        dettaglio.garanziaTempiMax = ReplaceString("GaranziaTempiMax=", lis[i + 28] as string);
                     if (ReplaceString("DataPrenotazione=", lis[i + 29] as string) != "")
-                        ier.dataPrenotazione = ReplaceString("DataPrenotazione=", lis[i + 29] as string);
+                        dettaglio.dataPrenotazione = ReplaceString("DataPrenotazione=", lis[i + 29] as string);
                 }
                 else
                 {
-                    ier.codGruppoEquival = ReplaceString("CodGruppoEquival=", lis[i + 2] as string);
-                    ier.motivazSostProd = ReplaceString("MotivazSostProd=", lis[i + 7] as string);
-                    ier.targa = ReplaceString("Targa=", lis[i + 8] as string);
-                    ier.dichTargaDoppia = ReplaceString("DichTargaDoppia=", lis[i + 9] as string);
-                    ier.tipoErogazioneFarm = ReplaceString("TipoErogazioneFarm=", lis[i + 11] as string);
-                    ier.ticketConfezione = ReplaceString("TicketConfezione=", lis[i + 13] as string);
-                    ier.diffGenerico = ReplaceString("DiffGenerico=", lis[i + 14] as string);
-                    ier.onereProd = ReplaceString("OnereProd=", lis[i + 19] as string);
-                    ier.scontoSSN = ReplaceString("ScontoSSN=", lis[i + 20] as string);
-                    ier.extraScontoIndustria = ReplaceString("ExtraScontoIndustria=", lis[i + 21] as string);
-                    ier.extraScontoPayback = ReplaceString("ExtraScontoPayback=", lis[i + 22] as string);
-                    ier.extraScontoDL31052010 = ReplaceString("ExtraScontoDL31052010=", lis[i + 23] as string);
+                    dettaglio.codGruppoEquival = ReplaceString("CodGruppoEquival=", lis[i + 2] as string);
+                    dettaglio.motivazSostProd = ReplaceString("MotivazSostProd=", lis[i + 7] as string);
+                    dettaglio.targa = ReplaceString("Targa=", lis[i + 8] as string);
+                    dettaglio.dichTargaDoppia = ReplaceString("DichTargaDoppia=", lis[i + 9] as string);
+                    dettaglio.tipoErogazioneFarm = ReplaceString("TipoErogazioneFarm=", lis[i + 11] as string);
+                    dettaglio.ticketConfezione = ReplaceString("TicketConfezione=", lis[i + 13] as string);
+                    dettaglio.diffGenerico = ReplaceString("DiffGenerico=", lis[i + 14] as string);
+                    dettaglio.onereProd = ReplaceString("OnereProd=", lis[i + 19] as string);
+                    dettaglio.scontoSSN = ReplaceString("ScontoSSN=", lis[i + 20] as string);
+                    dettaglio.extraScontoIndustria = ReplaceString("ExtraScontoIndustria=", lis[i + 21] as string);
+                    dettaglio.extraScontoPayback = ReplaceString("ExtraScontoPayback=", lis[i + 22] as string);
+                    dettaglio.extraScontoDL31052010 = ReplaceString("ExtraScontoDL31052010=", lis[i + 23] as string);
                 }
-                ier.codProdPrest = ReplaceString("CodProdPrest=", lis[i + 1] as string);
-                ier.codProdPrest = ier.codProdPrest.Trim();
-                ier.codProdPrestErog = ReplaceString("CodProdPrestErog=", lis[i + 4] as string);
-                ier.codProdPrestErog = ier.codProdPrestErog.Trim();
-                ier.descrProdPrestErog = ReplaceString("DescrProdPrestErog=", lis[i + 5] as string);
-                ier.flagErog = ReplaceString("FlagErog=", lis[i + 6] as string);
-                ier.prezzo = ReplaceString("Prezzo=", lis[i + 12] as string);
-                ier.quantitaErogata = ReplaceString("QuantitaErogata=", lis[i + 15] as string);
-                ier.dataIniErog = ReplaceString("DataIniErog=", lis[i + 16] as string);
-                ier.dataFineErog = ReplaceString("DataFineErog=", lis[i + 17] as string);
-                ier.dispFust1 = ReplaceString("DispFust1=", lis[i + 30] as string);
-                ier.dispFust2 = ReplaceString("DispFust2=", lis[i + 31] as string);
-                ier.dispFust3 = ReplaceString("DispFust3=", lis[i + 32] as string);
-                elenco.Add(ier);
+                dettaglio.codProdPrest = ReplaceString("CodProdPrest=", lis[i + 1] as string);
+                dettaglio.codProdPrest = dettaglio.codProdPrest.Trim();
+                dettaglio.codProdPrestErog = ReplaceString("CodProdPrestErog=", lis[i + 4] as string);
+                dettaglio.codProdPrestErog = dettaglio.codProdPrestErog.Trim();
+                dettaglio.descrProdPrestErog = ReplaceString("DescrProdPrestErog=", lis[i + 5] as string);
+                dettaglio.flagErog = ReplaceString("FlagErog=", lis[i + 6] as string);
+                dettaglio.prezzo = ReplaceString("Prezzo=", lis[i + 12] as string);
+                dettaglio.quantitaErogata = ReplaceString("QuantitaErogata=", lis[i + 15] as string);
+                dettaglio.dataIniErog = ReplaceString("DataIniErog=", lis[i + 16] as string);
+                dettaglio.dataFineErog = ReplaceString("DataFineErog=", lis[i + 17] as string);
+                dettaglio.dispFust1 = ReplaceString("DispFust1=", lis[i + 30] as string);
+                dettaglio.dispFust2 = ReplaceString("DispFust2=", lis[i + 31] as string);
+                dettaglio.dispFust3 = ReplaceString("DispFust3=", lis[i + 32] as string);
+                elenco.Add(dettaglio);
                 // The step must match the stride used in the loop bound. Otherwise blocks overlap
                 // or the last block reads past the end.
                 i = i + 32;
@@ -156,9 +156,9 @@ namespace ConsoleApplication1
 
             // The factory and client are created outside the try block, so a failure while
             // building them is not written to the output file.
-            WsClientFactory spc = new WsClientFactory(GWSTipoChiamata);
+            WsClientFactory clientFactory = new WsClientFactory(GWSTipoChiamata);
 
-            WsLib.wsInvioErogato.invioErogatoPTClient invioErogatoClient = spc.wsInvioErogatoClient(GUserName,GPassword,GSessionId);
+            WsLib.wsInvioErogato.invioErogatoPTClient invioErogatoClient = clientFactory.wsInvioErogatoClient(GUserName,GPassword,GSessionId);
             try
             {
                 // Only timeout, fault and communication exceptions are turned into a [BLOCCO]
@@ -232,7 +232,7 @@ namespace ConsoleApplication1
                 StreamWriter sw = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
                 sw.WriteLine(OutPut);
                 sw.Close();
-                spc.Dispose();
+                clientFactory.Dispose();
             }
             catch (System.TimeoutException toutex)
             {
@@ -242,7 +242,7 @@ namespace ConsoleApplication1
                 StreamWriter sw = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
                 sw.WriteLine(messaggioErrore);
                 sw.Close();
-                spc.Dispose();
+                clientFactory.Dispose();
             }
             catch (System.ServiceModel.FaultException faultex)
             {
@@ -252,7 +252,7 @@ namespace ConsoleApplication1
                 StreamWriter sw = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
                 sw.WriteLine(messaggioErrore);
                 sw.Close();
-                spc.Dispose();
+                clientFactory.Dispose();
             }
             catch (System.ServiceModel.CommunicationException exc)
             {
@@ -264,7 +264,7 @@ namespace ConsoleApplication1
                 StreamWriter sw = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
                 sw.WriteLine(messaggioErrore);
                 sw.Close();
-                spc.Dispose();
+                clientFactory.Dispose();
             }
         }
         static void AnnullaErogatoRichiesta()
@@ -313,12 +313,12 @@ namespace ConsoleApplication1
             }
             annullaErogatoRichiesta.codAnnullamento = ReplaceString("CodiceAnnullamento=", lis[7] as string);
 
-            WsClientFactory spc = new WsClientFactory(GWSTipoChiamata);
+            WsClientFactory clientFactory = new WsClientFactory(GWSTipoChiamata);
 
-            WsLib.wsAnnullaErogato.annullaErogatoPTClient invioErogatoClient = spc.wsAnnullaErogatoClient(GUserName, GPassword, GSessionId);
+            WsLib.wsAnnullaErogato.annullaErogatoPTClient annullaErogatoClient = clientFactory.wsAnnullaErogatoClient(GUserName, GPassword, GSessionId);
             try
             {
-                WsLib.wsAnnullaErogato.AnnullaErogatoRicevuta annullaErogatoRicevuta = invioErogatoClient.annullaErogato(annullaErogatoRichiesta);
+                WsLib.wsAnnullaErogato.AnnullaErogatoRicevuta annullaErogatoRicevuta = annullaErogatoClient.annullaErogato(annullaErogatoRichiesta);
 
                 string OutPut = "[" + GTipoWS.ToString() + "]\r\n";
                 OutPut = OutPut + "Nre=" + annullaErogatoRicevuta.nre + "\r\n";
@@ -357,7 +357,7 @@ namespace ConsoleApplication1
                 StreamWriter sw = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
                 sw.WriteLine(OutPut);
                 sw.Close();
-                spc.Dispose();
+                clientFactory.Dispose();
             }
             catch (System.TimeoutException toutex)
             {
@@ -367,7 +367,7 @@ namespace ConsoleApplication1
                 StreamWriter sw = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
                 sw.WriteLine(messaggioErrore);
                 sw.Close();
-                spc.Dispose();
+                clientFactory.Dispose();
             }
             catch (System.ServiceModel.FaultException faultex)
             {
@@ -377,7 +377,7 @@ namespace ConsoleApplication1
                 StreamWriter sw = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
                 sw.WriteLine(messaggioErrore);
                 sw.Close();
-                spc.Dispose();
+                clientFactory.Dispose();
             }
             catch (System.ServiceModel.CommunicationException exc)
             {
@@ -387,7 +387,7 @@ namespace ConsoleApplication1
                 StreamWriter sw = new StreamWriter(GPathFile + "\\" + GFileNameWSOutput);
                 sw.WriteLine(messaggioErrore);
                 sw.Close();
-                spc.Dispose();
+                clientFactory.Dispose();
             }
         }
     }

@@ -345,7 +345,7 @@ namespace ConsoleApplication1
             ServicePointManager.ServerCertificateValidationCallback = delegate (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) { return sslPolicyErrors == SslPolicyErrors.None; };
 
             ArrayList riga = new ArrayList();
-            CheckTokenReq CheckToken;
+            CheckTokenReq TokenReq;
             WsLib.WsClientFactory myClientFactory;
             authenticationserviceporttypeClient myClient;
 
@@ -365,54 +365,52 @@ namespace ConsoleApplication1
                 fi.Close();
             }
 
-            // This local has the same name as the method, so every CheckToken below refers to the
-            // request object.
-            CheckToken = new CheckTokenReq();
+            TokenReq = new CheckTokenReq();
 
 
 
-            CheckToken.userId = ReplaceString("UserId=", riga[0] as string);                // 0	
-            CheckToken.userId = CheckToken.userId.Trim();
+            TokenReq.userId = ReplaceString("UserId=", riga[0] as string);                // 0	
+            TokenReq.userId = TokenReq.userId.Trim();
 
             if (ReplaceString("Identificativo_Tipo=", riga[1] as string) !="")                // 1
             {
-                CheckToken.identificativo = new identificativo();
+                TokenReq.identificativo = new identificativo();
                 if (ReplaceString("Identificativo_Tipo=", riga[1] as string) != "")
-                    CheckToken.identificativo.tipo = ReplaceString("Identificativo_Tipo=", riga[1] as string);
+                    TokenReq.identificativo.tipo = ReplaceString("Identificativo_Tipo=", riga[1] as string);
                 if (ReplaceString("Identificativo_Valore=", riga[2] as string) != "")              // 2
-                    CheckToken.identificativo.valore = ReplaceString("Identificativo_Valore=", riga[2] as string);
+                    TokenReq.identificativo.valore = ReplaceString("Identificativo_Valore=", riga[2] as string);
             }
 
-            CheckToken.cfUtente = ReplaceString("CfUtente=", riga[3] as string);                // 3
-            CheckToken.cfUtente = CheckToken.cfUtente.Trim();
+            TokenReq.cfUtente = ReplaceString("CfUtente=", riga[3] as string);                // 3
+            TokenReq.cfUtente = TokenReq.cfUtente.Trim();
 
-            CheckToken.token = ReplaceString("Token=", riga[4] as string);                // 4
-            CheckToken.token = CheckToken.token.Trim();
+            TokenReq.token = ReplaceString("Token=", riga[4] as string);                // 4
+            TokenReq.token = TokenReq.token.Trim();
 
-            CheckToken.contesto = ReplaceString("Contesto=", riga[5] as string);                // 5
-            CheckToken.contesto = CheckToken.contesto.Trim();
+            TokenReq.contesto = ReplaceString("Contesto=", riga[5] as string);                // 5
+            TokenReq.contesto = TokenReq.contesto.Trim();
 
-            CheckToken.applicazione = ReplaceString("Applicazione=", riga[6] as string);                // 6
-            CheckToken.applicazione = CheckToken.applicazione.Trim();
+            TokenReq.applicazione = ReplaceString("Applicazione=", riga[6] as string);                // 6
+            TokenReq.applicazione = TokenReq.applicazione.Trim();
 
             if (ReplaceString("Opzioni_Chiave=", riga[7] as string) !="")                // 7
             {
-                CheckToken.opzioni = new opzione[1];
-                CheckToken.opzioni[0] = new opzione();
+                TokenReq.opzioni = new opzione[1];
+                TokenReq.opzioni[0] = new opzione();
                 if (ReplaceString("Opzioni_Chiave=", riga[7] as string) !="")
-                    CheckToken.opzioni[0].chiave = ReplaceString("Opzioni_Chiave=", riga[7] as string);
+                    TokenReq.opzioni[0].chiave = ReplaceString("Opzioni_Chiave=", riga[7] as string);
                 if (ReplaceString("Opzioni_Valore=", riga[8] as string) != "")              // 8
-                    CheckToken.opzioni[0].valore = ReplaceString("Opzioni_Valore=", riga[8] as string);
+                    TokenReq.opzioni[0].valore = ReplaceString("Opzioni_Valore=", riga[8] as string);
             }
 
             if (ReplaceString("InfoAggiuntive_Chiave=", riga[9] as string) != "")                // 9
             {
-                CheckToken.infoAggiuntive = new info[1];
-                CheckToken.infoAggiuntive[0] = new info();
+                TokenReq.infoAggiuntive = new info[1];
+                TokenReq.infoAggiuntive[0] = new info();
                 if (ReplaceString("InfoAggiuntive_Chiave=", riga[9] as string) != "")
-                    CheckToken.infoAggiuntive[0].chiave = ReplaceString("InfoAggiuntive_Chiave=", riga[9] as string);
+                    TokenReq.infoAggiuntive[0].chiave = ReplaceString("InfoAggiuntive_Chiave=", riga[9] as string);
                 if (ReplaceString("InfoAggiuntive_Valore=", riga[10] as string) != "")       // 10
-                    CheckToken.infoAggiuntive[0].valore = ReplaceString("InfoAggiuntive_Valore=", riga[10] as string);
+                    TokenReq.infoAggiuntive[0].valore = ReplaceString("InfoAggiuntive_Valore=", riga[10] as string);
             }
 
 
@@ -421,7 +419,7 @@ namespace ConsoleApplication1
 
             try
             {
-                CheckTokenRes mresult = myClient.checkToken(CheckToken);
+                CheckTokenRes mresult = myClient.checkToken(TokenReq);
 
                 string mresultstr = "[" + GTipoWS.ToString() + "]" + "\r\n";
                 mresultstr += "CodEsito=" + mresult.codEsito + "\r\n";
@@ -528,7 +526,7 @@ namespace ConsoleApplication1
             ServicePointManager.ServerCertificateValidationCallback = delegate (object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) { return sslPolicyErrors == SslPolicyErrors.None; };
 
             ArrayList riga = new ArrayList();
-            CreateAuthReq CreateAuth;
+            CreateAuthReq AuthReq;
             WsLib.WsClientFactory myClientFactory;
             authenticationserviceporttypeClient myClient;
 
@@ -548,63 +546,63 @@ namespace ConsoleApplication1
                 fi.Close();
             }
 
-            CreateAuth = new CreateAuthReq();
+            AuthReq = new CreateAuthReq();
 
 
 
-            CreateAuth.userId = ReplaceString("UserId=", riga[0] as string);                // 0	
-            CreateAuth.userId = CreateAuth.userId.Trim();
+            AuthReq.userId = ReplaceString("UserId=", riga[0] as string);                // 0	
+            AuthReq.userId = AuthReq.userId.Trim();
 
             if (ReplaceString("Identificativo_Tipo=", riga[1] as string) != "")                // 1
             {
-                CreateAuth.identificativo = new identificativo();
+                AuthReq.identificativo = new identificativo();
                 if (ReplaceString("Identificativo_Tipo=", riga[1] as string) != "")
-                    CreateAuth.identificativo.tipo = ReplaceString("Identificativo_Tipo=", riga[1] as string);
+                    AuthReq.identificativo.tipo = ReplaceString("Identificativo_Tipo=", riga[1] as string);
                 if (ReplaceString("Identificativo_Valore=", riga[2] as string) != "")              // 2
-                    CreateAuth.identificativo.valore = ReplaceString("Identificativo_Valore=", riga[2] as string);
+                    AuthReq.identificativo.valore = ReplaceString("Identificativo_Valore=", riga[2] as string);
             }
 
-            CreateAuth.cfUtente = ReplaceString("CfUtente=", riga[3] as string);                // 3
-            CreateAuth.cfUtente = CreateAuth.cfUtente.Trim();
+            AuthReq.cfUtente = ReplaceString("CfUtente=", riga[3] as string);                // 3
+            AuthReq.cfUtente = AuthReq.cfUtente.Trim();
 
-            CreateAuth.codRegione = ReplaceString("CodRegione=", riga[4] as string);                // 4
-            CreateAuth.codRegione = CreateAuth.codRegione.Trim();
+            AuthReq.codRegione = ReplaceString("CodRegione=", riga[4] as string);                // 4
+            AuthReq.codRegione = AuthReq.codRegione.Trim();
 
-            CreateAuth.codAslAo = ReplaceString("CodAslAo=", riga[5] as string);                // 5
-            CreateAuth.codAslAo = CreateAuth.codAslAo.Trim();
+            AuthReq.codAslAo = ReplaceString("CodAslAo=", riga[5] as string);                // 5
+            AuthReq.codAslAo = AuthReq.codAslAo.Trim();
 
-            CreateAuth.codSsa = ReplaceString("CodSsa=", riga[6] as string);                // 6
-            CreateAuth.codSsa = CreateAuth.codSsa.Trim();
+            AuthReq.codSsa = ReplaceString("CodSsa=", riga[6] as string);                // 6
+            AuthReq.codSsa = AuthReq.codSsa.Trim();
 
-            CreateAuth.codiceStruttura = ReplaceString("CodiceStruttura=", riga[7] as string);                // 7
-            CreateAuth.codiceStruttura = CreateAuth.codiceStruttura.Trim();
+            AuthReq.codiceStruttura = ReplaceString("CodiceStruttura=", riga[7] as string);                // 7
+            AuthReq.codiceStruttura = AuthReq.codiceStruttura.Trim();
 
-            CreateAuth.contesto = ReplaceString("Contesto=", riga[8] as string);                // 8
-            CreateAuth.contesto = CreateAuth.contesto.Trim();
+            AuthReq.contesto = ReplaceString("Contesto=", riga[8] as string);                // 8
+            AuthReq.contesto = AuthReq.contesto.Trim();
 
-            CreateAuth.applicazione = ReplaceString("Applicazione=", riga[9] as string);                // 9
-            CreateAuth.applicazione = CreateAuth.applicazione.Trim();
+            AuthReq.applicazione = ReplaceString("Applicazione=", riga[9] as string);                // 9
+            AuthReq.applicazione = AuthReq.applicazione.Trim();
 
             if (ReplaceString("Opzioni_Chiave=", riga[10] as string) !="")                // 10
             {
-                CreateAuth.opzioni = new opzione[1];
-                CreateAuth.opzioni[0] = new opzione();
+                AuthReq.opzioni = new opzione[1];
+                AuthReq.opzioni[0] = new opzione();
                 if (ReplaceString("Opzioni_Chiave=", riga[10] as string) !="")
-                    CreateAuth.opzioni[0].chiave = ReplaceString("Opzioni_Chiave=", riga[10] as string);
+                    AuthReq.opzioni[0].chiave = ReplaceString("Opzioni_Chiave=", riga[10] as string);
                 if (ReplaceString("Opzioni_Valore=", riga[11] as string) != "")              // 11
-                    CreateAuth.opzioni[0].valore = ReplaceString("Opzioni_Valore=", riga[11] as string);
+                    AuthReq.opzioni[0].valore = ReplaceString("Opzioni_Valore=", riga[11] as string);
             }
 
             // As with options, at most one infoAggiuntive entry is sent, and only when the key
             // line is non-empty.
             if (ReplaceString("InfoAggiuntive_Chiave=", riga[12] as string) != "")                // 12
             {
-                CreateAuth.infoAggiuntive = new info[1];
-                CreateAuth.infoAggiuntive[0] = new info();
+                AuthReq.infoAggiuntive = new info[1];
+                AuthReq.infoAggiuntive[0] = new info();
                 if (ReplaceString("InfoAggiuntive_Chiave=", riga[12] as string) !="")
-                    CreateAuth.infoAggiuntive[0].chiave = ReplaceString("InfoAggiuntive_Chiave=", riga[12] as string);
+                    AuthReq.infoAggiuntive[0].chiave = ReplaceString("InfoAggiuntive_Chiave=", riga[12] as string);
                 if (ReplaceString("InfoAggiuntive_Valore=", riga[13] as string) != "")       // 13
-                    CreateAuth.infoAggiuntive[0].valore = ReplaceString("InfoAggiuntive_Valore=", riga[13] as string);
+                    AuthReq.infoAggiuntive[0].valore = ReplaceString("InfoAggiuntive_Valore=", riga[13] as string);
             }
 
 
@@ -613,7 +611,7 @@ namespace ConsoleApplication1
 
             try
             {
-                CreateAuthRes mresult = myClient.create(CreateAuth);
+                CreateAuthRes mresult = myClient.create(AuthReq);
 
                 string mresultstr = "[" + GTipoWS.ToString() + "]" + "\r\n";
                 mresultstr += "CodEsito=" + mresult.codEsito + "\r\n";

@@ -31,8 +31,8 @@ namespace ConsoleApplication1
             ServicePointManager.ServerCertificateValidationCallback = (a, b, c, d) => d == SslPolicyErrors.None;
 
             //Lettura di un Metodo del WS dal File di Input .TXT
-            ArrayList corr = new ArrayList();
-            // If the input file is missing, corr stays empty and corr[0] below throws
+            ArrayList righe = new ArrayList();
+            // If the input file is missing, righe stays empty and righe[0] below throws
             // ArgumentOutOfRangeException before the try block, so no output file is written.
             if (File.Exists(GPathFile + "\\" + GFileNameWSInput))
             {
@@ -45,7 +45,7 @@ namespace ConsoleApplication1
                     S = SR.ReadLine();
                     if (S != null)
                     {
-                        corr.Add(S);
+                        righe.Add(S);
                     }
                 }
                 SR.Close();
@@ -53,23 +53,23 @@ namespace ConsoleApplication1
 
             //Istanzio l'Oggetto Request per il Metodo visualizzaErogato
             VisualizzaErogatoRichiesta obj = new VisualizzaErogatoRichiesta();
-            obj.pinCode = ReplaceString("PinCode=", corr[0] as string);
+            obj.pinCode = ReplaceString("PinCode=", righe[0] as string);
             obj.pinCode = obj.pinCode.Trim();
             // Only a PIN whose trimmed length is 10 goes through
             // CriptaOpenSSL; any other length is sent as read. An empty result ends the method
             // with no call made and no output file written.
             if (obj.pinCode.Length == 10) { obj.pinCode = CriptaOpenSSL(obj.pinCode); if (obj.pinCode == "") { return; } }
-            obj.codiceRegioneErogatore = ReplaceString("CodiceRegioneErogatore=", corr[1] as string);
-            obj.codiceAslErogatore = ReplaceString("CodiceAslErogatore=", corr[2] as string);
-            obj.codiceSsaErogatore = ReplaceString("CodiceSsaErogatore=", corr[3] as string);
+            obj.codiceRegioneErogatore = ReplaceString("CodiceRegioneErogatore=", righe[1] as string);
+            obj.codiceAslErogatore = ReplaceString("CodiceAslErogatore=", righe[2] as string);
+            obj.codiceSsaErogatore = ReplaceString("CodiceSsaErogatore=", righe[3] as string);
             obj.pwd = "";
-            obj.nre = ReplaceString("Nre=", corr[5] as string);
-            obj.cfAssistito = ReplaceString("CfAssistito=", corr[6] as string);
+            obj.nre = ReplaceString("Nre=", righe[5] as string);
+            obj.cfAssistito = ReplaceString("CfAssistito=", righe[6] as string);
             obj.cfAssistito = obj.cfAssistito.Trim();
             // Only a 16-character code is encrypted; other lengths are sent unchanged. An empty
             // result from CriptaOpenSSL ends the method without a call or an output file.
             if (obj.cfAssistito.Length == 16) { obj.cfAssistito = CriptaOpenSSL(obj.cfAssistito); if (obj.cfAssistito == "") { return; } }
-            obj.tipoOperazione = ReplaceString("TipoOperazione=", corr[7] as string);
+            obj.tipoOperazione = ReplaceString("TipoOperazione=", righe[7] as string);
 
             //Inizializzo il client configurato per la chiamata al WS
             WsClientFactory _WsFactory = new WsClientFactory(GWSTipoChiamata);
@@ -369,8 +369,8 @@ namespace ConsoleApplication1
             ServicePointManager.ServerCertificateValidationCallback = (a, b, c, d) => d == SslPolicyErrors.None;
 
             //Lettura di un Metodo del WS dal File di Input .TXT
-            ArrayList corr = new ArrayList();
-            // A missing input file leaves corr empty, and corr[0] below throws
+            ArrayList righe = new ArrayList();
+            // A missing input file leaves righe empty, and righe[0] below throws
             // ArgumentOutOfRangeException outside the try, so no output file is written.
             if (File.Exists(GPathFile + "\\" + GFileNameWSInput))
             {
@@ -383,7 +383,7 @@ namespace ConsoleApplication1
                     S = SR.ReadLine();
                     if (S != null)
                     {
-                        corr.Add(S);
+                        righe.Add(S);
                     }
                 }
                 SR.Close();
@@ -391,22 +391,22 @@ namespace ConsoleApplication1
 
             //Istanzio l'Oggetto Request per il Metodo visualizzaErogato
             VisualizzaErogatoRichiesta obj = new VisualizzaErogatoRichiesta();
-            obj.pinCode = ReplaceString("PinCode=", corr[0] as string);
+            obj.pinCode = ReplaceString("PinCode=", righe[0] as string);
             obj.pinCode = obj.pinCode.Trim();
             // Only a PIN of length 10 is encrypted. An empty result ends the
             // method with no call and no output file.
             if (obj.pinCode.Length == 10) { obj.pinCode = CriptaOpenSSL(obj.pinCode); if (obj.pinCode == "") { return; } }
-            obj.codiceRegioneErogatore = ReplaceString("CodiceRegioneErogatore=", corr[1] as string);
-            obj.codiceAslErogatore = ReplaceString("CodiceAslErogatore=", corr[2] as string);
-            obj.codiceSsaErogatore = ReplaceString("CodiceSsaErogatore=", corr[3] as string);
+            obj.codiceRegioneErogatore = ReplaceString("CodiceRegioneErogatore=", righe[1] as string);
+            obj.codiceAslErogatore = ReplaceString("CodiceAslErogatore=", righe[2] as string);
+            obj.codiceSsaErogatore = ReplaceString("CodiceSsaErogatore=", righe[3] as string);
             obj.pwd = "";
-            obj.nre = ReplaceString("Nre=", corr[5] as string);
-            obj.cfAssistito = ReplaceString("CfAssistito=", corr[6] as string);
+            obj.nre = ReplaceString("Nre=", righe[5] as string);
+            obj.cfAssistito = ReplaceString("CfAssistito=", righe[6] as string);
             obj.cfAssistito = obj.cfAssistito.Trim();
             // Only a 16-character code is encrypted. An empty result ends the method with no call
             // and no output file.
             if (obj.cfAssistito.Length == 16) { obj.cfAssistito = CriptaOpenSSL(obj.cfAssistito); if (obj.cfAssistito == "") { return; } }
-            obj.tipoOperazione = ReplaceString("TipoOperazione=", corr[7] as string);
+            obj.tipoOperazione = ReplaceString("TipoOperazione=", righe[7] as string);
 
             //Inizializzo il client configurato per la chiamata al WS
             WsClientFactory _WsFactory = new WsClientFactory(GWSTipoChiamata);
